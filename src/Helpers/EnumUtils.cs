@@ -12,12 +12,12 @@ namespace LoneWolf.Droid.Helpers
     /// Maps enum values to and from the text of their Description attribute, falling back to the
     /// member name.
     /// </summary>
-    public class EnumUtils
+    public static class EnumUtils
     {
         /// <summary>
         /// Method return description of enum.
         /// </summary>
-        public static string StringValueOf(Enum value)
+        public static string StringValueOf(this Enum value)
         {
             // Combined flag values or undefined numbers have no matching field, so fi is null for
             // them.
@@ -49,7 +49,7 @@ namespace LoneWolf.Droid.Helpers
         /// <summary>
         /// Method return description of weapon types.
         /// </summary>
-        public static List<string> StringValuesOfWeaponTypes(List<WeaponType> values)
+        public static List<string> StringValuesOfWeaponTypes(this List<WeaponType> values)
         {
             List<string> StringValues = new List<string>();
             foreach (WeaponType enumValue in values)
@@ -89,7 +89,7 @@ namespace LoneWolf.Droid.Helpers
         /// <summary>
         /// Method return enum of description.
         /// </summary>
-        public static object EnumValueOf(string value, Type enumType)
+        public static object EnumValueOf(this string value, Type enumType)
         {
             string[] names = Enum.GetNames(enumType);
             foreach (string name in names)

@@ -9,6 +9,7 @@ namespace LoneWolf.Droid.UIL.Pages
         Donation,
         Endurance,
         RandomNumberEnhance,
-        Wager
+        Wager,
+        Coins
     }
 }
