@@ -486,7 +486,7 @@ namespace LoneWolf.Droid.BL
                         KaiMasteryLevels level;
                         if (p.Contains("Kai Master Superior", StringComparison.CurrentCultureIgnoreCase))
                         {
-                            level = KaiMasteryLevels.KaiMasterSuperior;
+                            level = KaiMasteryLevels.KaiGrandMasterSuperior;
                         }
                         else
                         {

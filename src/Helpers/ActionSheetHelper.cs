@@ -20,7 +20,7 @@ namespace LoneWolf.Droid.Helpers
         /// a dead character either leaves the book or reopens the menu, so the player cannot return
         /// to the section page.
         /// </summary>
-        public static async void ShowMenu(Character character, Button menuButton, Label sectionText = null)
+        public static async void ShowMenu(Character character, Button menuButton = null, Label sectionText = null)
         {
             // Disable button, so it is not possible to open menu multiple times.
             if (menuButton != null)

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Android.App;
 using HtmlAgilityPack;
-using LoneWolf.Droid.BL.Fights;
-using LoneWolf.Droid.BL.Massacres;
 using LoneWolf.Droid.Helpers;
 using LoneWolf.Droid.UIL.Buttons;
 using LoneWolf.Droid.UIL.Controls;

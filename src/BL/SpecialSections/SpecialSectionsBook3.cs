@@ -207,9 +207,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
         {
             var bottomPosition = SectionParser.CreateSpecialSection(nodesFromPage, sectionArea, new List<bool> { false });
             SectionPage.IsFightSection = true;
-            // Named arguments pick a different overload, which includes the number allowed to
-            // evade and an enemy count.
-            FightButton fightButton = new FightButton(name: "Hunting party", 47, 40, SectionPage.CurrentSection, canEvadeAfterRound: false, canEvadeAnytime: false, evadeRound: 5, evadeEnemyEnduranceRequired: 100, numAllowedToEvade: 3, enemyCount: 0);
+            // The hunting party cannot be evaded, so this is a plain fight.
+            FightButton fightButton = new FightButton("Hunting party", 47, 40, SectionPage.CurrentSection);
             fightButton.Clicked += SectionPage.Fight_Clicked;
 
             sectionArea.Children.Insert(++bottomPosition, fightButton);
@@ -380,7 +379,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
             SectionPage.IsFightSection = true;
             // SingleRoundFight_Clicked fights one round per click. The button is stored on the
             // page so later logic can reach it.
-            FightButton fightButton = new FightButton("Zhakka (warrior-mage)", 42, 36, sectionId: SectionPage.CurrentSection, roundEvade: 0);
+            FightButton fightButton = new FightButton("Zhakka (warrior-mage)", 42, 36, sectionNumber: SectionPage.CurrentSection, evasionLength: 0);
             fightButton.Clicked += SectionPage.SingleRoundFight_Clicked;
 
             sectionArea.Children.Insert(++bottomPosition, fightButton);
@@ -998,7 +997,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
             var bottomPosition = SectionParser.CreateSpecialSection(nodesFromPage, sectionArea, new List<bool> { false });
 
             SectionPage.IsFightSection = true;
-            FightButton fightButton = new FightButton("Tehda Stables Guard", 24, 24, sectionId: SectionPage.CurrentSection, roundEvade: 0);
+            FightButton fightButton = new FightButton("Tehda Stables Guard", 24, 24, sectionNumber: SectionPage.CurrentSection, evasionLength: 0);
             fightButton.Clicked += SectionPage.Fight_Clicked;
 
             sectionArea.Children.Insert(++bottomPosition, fightButton);

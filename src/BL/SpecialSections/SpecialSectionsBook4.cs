@@ -409,7 +409,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
             bool hasGrandPathsmanship = SectionPage.Character.HasActiveDiscipline(Disciplines.GrandPathsmanship);
             // The vials carry the same names as in section 256, so section 175 finds them either
             // way. Only the descriptions differ.
-            bool hasKaiMastery2 = SectionPage.Character.KaiMasteryLevel >= KaiMastery.KaiMaster2;
+            bool hasKaiMastery2 = SectionPage.Character.KaiMasteryLevel >= KaiMasteryLevels.KaiGrandMasterSuperior;
 
             int i = SectionParser.CreateSpecialSection(sectionNodes, sectionArea, new List<bool> { hasGrandPathsmanship && hasKaiMastery2, !(hasGrandPathsmanship && hasKaiMastery2) });
 

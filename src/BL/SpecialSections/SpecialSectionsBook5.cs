@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using HtmlAgilityPack;
 using Xamarin.Forms;
-using LoneWolf.Droid.DL.Extensions;
 using LoneWolf.Droid.UIL.Pages;
 using LoneWolf.Droid.UIL.Buttons;
 using LoneWolf.Droid.UIL.Controls;

@@ -1,5 +1,4 @@
 using HtmlAgilityPack;
-using LoneWolf.Droid.Extentions;
 using LoneWolf.Droid.Helpers;
 using LoneWolf.Droid.UIL.Buttons;
 using LoneWolf.Droid.UIL.Controls;

@@ -1,9 +1,4 @@
-using Android.Graphics;
-using Android.Text;
-using Android.Text.Method;
-using Android.Views;
 using HtmlAgilityPack;
-using LoneWolf.Droid.BL.Special_Sections_Helpers;
 using LoneWolf.Droid.Helpers;
 using LoneWolf.Droid.UIL.Buttons;
 using LoneWolf.Droid.UIL.Controls;
@@ -145,7 +140,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
             // An empty list means no currency holds enough to pay. That is the single test for
             // both buttons below.
-            List<string> currenciesCanPayIn = CurrencyHelper.CanPayInCurrenciesString(_character, goldToPay);
+            List<string> currenciesCanPayIn = CurrencyHelper.CanPayInCurrenciesString(_character, goldToPay, new List<CurrencyTypes> { CurrencyTypes.GoldCrowns, CurrencyTypes.Rens });
 
             if (currenciesCanPayIn.Count != 0)
             {
@@ -319,7 +314,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
             SectionPage.IsGoldSection = true;
             // The label treats 10 crowns as 100 Rens. Which currencies are offered depends on what
             // the reader can currently cover.
-            var eraseGoldBtn = new ChangeGoldButton(-10, CurrencyHelper.CanPayInCurrencies(_character, 10)) { Text = "ERASE 10 GOLD CROWNS OR 100 RENS" };
+            var eraseGoldBtn = new ChangeGoldButton(-10, CurrencyHelper.CanPayInCurrencies(_character, 10, new List<CurrencyTypes> { CurrencyTypes.GoldCrowns, CurrencyTypes.Rens })) { Text = "ERASE 10 GOLD CROWNS OR 100 RENS" };
             eraseGoldBtn.Clicked += SectionPage.ChangeGold_Clicked;
             sectionArea.Children.Insert(++heightElements, eraseGoldBtn);
 
@@ -655,7 +650,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
             SectionPage.IsRemoveItemSection = true;
             // Starts disabled and is not enabled in this method.
-            SectionPage.RemoveItemButton = new RemoveItemButton("Tracker-Gem") { IsEnabled = false, Text = "ERASE THE TRACKER GEM" };
+            SectionPage.RemoveItemButton = new RemoveItemButton("Tracker-Gem", StorageType.Special) { IsEnabled = false, Text = "ERASE THE TRACKER GEM" };
             SectionPage.RemoveItemButton.Clicked += SectionPage.RemoveItemClicked;
             sectionArea.Children.Insert(++heightElements, SectionPage.RemoveItemButton);
         }
@@ -760,7 +755,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
             int heightElements = SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { false, true });
 
             // Only the paid route depends on funds. The second route is passed enabled at layout.
-            if (CurrencyHelper.CanPayInCurrenciesString(_character, 10).Count != 0)
+            if (CurrencyHelper.CanPayInCurrenciesString(_character, 10, new List<CurrencyTypes> { CurrencyTypes.GoldCrowns, CurrencyTypes.Rens }).Count != 0)
             {
                 SectionPage.NextSectionButtons[0].IsEnabled = true;
             }
@@ -839,7 +834,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
             sectionArea.Children.Insert(++heightElements, deleteBackpackItemsBtn);
 
             SectionPage.IsRemoveItemSection = true;
-            SectionPage.RemoveItemButton = new RemoveItemButton("Tracker-Gem") { IsEnabled = false, Text = "ERASE THE TRACKER GEM" };
+            SectionPage.RemoveItemButton = new RemoveItemButton("Tracker-Gem", StorageType.Special) { IsEnabled = false, Text = "ERASE THE TRACKER GEM" };
             SectionPage.RemoveItemButton.Clicked += SectionPage.RemoveItemClicked;
             sectionArea.Children.Insert(++heightElements, SectionPage.RemoveItemButton);
         }
@@ -1138,7 +1133,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
             // This is a fallback chain. The reader pays 2 if able, else loses a backpack item,
             // else both routes open freely. Only one of these is ever offered.
-            if (CurrencyHelper.CanPayInCurrenciesString(_character, 2).Count != 0)
+            if (CurrencyHelper.CanPayInCurrenciesString(_character, 2, new List<CurrencyTypes> { CurrencyTypes.GoldCrowns, CurrencyTypes.Rens }).Count != 0)
             {
                 var deductGoldBtn = new ChangeGoldButton(-2, new List<CurrencyTypes>()
                 {
@@ -1188,7 +1183,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
                 SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool>() { false, true});
 
             // Only the paid route depends on funds. The free route is passed enabled at layout.
-            List<string> currenciesCanPayIn = CurrencyHelper.CanPayInCurrenciesString(_character, 20);
+            List<string> currenciesCanPayIn = CurrencyHelper.CanPayInCurrenciesString(_character, 20, new List<CurrencyTypes> { CurrencyTypes.GoldCrowns, CurrencyTypes.Rens });
 
             if (currenciesCanPayIn.Count != 0)
             {
@@ -1426,7 +1421,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
                 SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { false, true });
 
             // Only the paid route depends on funds. Paying 4 opens route 0.
-            if (CurrencyHelper.CanPayInCurrenciesString(_character, 4).Count != 0)
+            if (CurrencyHelper.CanPayInCurrenciesString(_character, 4, new List<CurrencyTypes> { CurrencyTypes.GoldCrowns, CurrencyTypes.Rens }).Count != 0)
             {
                 SectionPage.NextSectionButtons[0].IsEnabled = true;
             }

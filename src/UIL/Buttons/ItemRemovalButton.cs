@@ -35,8 +35,8 @@ namespace LoneWolf.Droid.UIL.Buttons
         public ItemRemovalButton(
                 List<Item> items, 
                 Dictionary<StorageType, int> minimalAmount, 
-                Dictionary<StorageType, int> prices, 
-                Dictionary<StorageType, int> enduranceRestoration) : base()
+                Dictionary<StorageType, int> prices = null, 
+                Dictionary<StorageType, int> enduranceRestoration = null) : base()
         {
             Items = items;
             MinimalAmount = minimalAmount;

@@ -23,7 +23,7 @@ namespace LoneWolf.Droid.UIL.Pages
         /// </summary>
         private List<SelectBookButton> SelectBookButtons { get; }
 
-        public BookSelectionPage(bool newCharacterCreated)
+        public BookSelectionPage(bool newCharacterCreated = false)
         {
             CurrentCharacter = App.CurrentCharacter;
             NewCharacterCreated = newCharacterCreated;

@@ -8,7 +8,6 @@ using LoneWolf.Droid.Helpers;
 using LoneWolf.Droid.BL;
 using LoneWolf.Helpers.Alerts;
 using Xamarin.Forms;
-using LoneWolf.Droid.Tabs;
 
 namespace LoneWolf.Droid.UIL.Pages
 {

@@ -4,8 +4,6 @@ using System.Linq;
 using Xamarin.Forms;
 using LoneWolf.Droid.BL;
 using LoneWolf.Droid.DAL;
-using LoneWolf.Droid.VL;
-using LoneWolf.Droid.VL.Helpers;
 using LoneWolf.Droid.UIL.Buttons;
 using LoneWolf.Droid.UIL.Controls;
 using LoneWolf.Droid.DL;

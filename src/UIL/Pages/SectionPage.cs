@@ -1451,7 +1451,7 @@ namespace LoneWolf.Droid.UIL.Pages
                     // Weapon Mastery can be turned off for a given book and section. The helper
                     // can also ask for a bow bonus, which is added even when the discipline bonus
                     // is not.
-                    if (discipline == Disciplines.WeaponMastery)
+                    if (discipline == Disciplines.GrandWeaponmastery)
                     {
                         addBonus = SpecialConditionsHelper.UseWeaponMasteryRandomBonus(Character.CurrentBook, Character.CurrentSection,Character, out bowBonus);
                     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Resources;
 using LoneWolf.BL.WebApi;
@@ -26,7 +27,7 @@ namespace LoneWolf.Droid.UIL.Pages
         /// sectionText may be null. The font pickers check it before restyling, and only update it
         /// when it is given.
         /// </summary>
-        public SettingsPage(Label sectionText)
+        public SettingsPage(Label sectionText = null)
         {
             Title = " Settings";
 

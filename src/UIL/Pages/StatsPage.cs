@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using LoneWolf.Droid.BL;
 using LoneWolf.Droid.UIL.Controls;
 using LoneWolf.Droid.Helpers;
-using LoneWolf.Droid.DataConnectorSpace;
 
 namespace LoneWolf.Droid.UIL.Pages
 {
