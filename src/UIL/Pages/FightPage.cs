@@ -1030,8 +1030,9 @@ namespace LoneWolf.Droid.UIL.Pages
             if (action != null && action != "Return")
             {
                 // The action text is the item's NameWithStatus, so the suffix is stripped to get
-                // back the item name used for the modifier and the removal.
-                if (action.Contains(" +2 CS"))
+                // back the item name used for the modifier and the removal. Malavan items carry
+                // " +2 CS Psychic" and are handled last.
+                if (action.Contains(" +2 CS") && !action.Contains(" +2 CS Psychic"))
                 {
                     var itemName = action.Replace(" +2 CS", "");
                     _character.TryAddStatsModifier(new StatsModifier(itemName, "CS", 2), false);
