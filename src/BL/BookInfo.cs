@@ -28,7 +28,8 @@ namespace LoneWolf.Droid.BL
 
         /// <summary>
         /// Stores every value as given without checks, so null strings and any number, including
-        /// zero or negative, are kept.
+        /// zero or negative, are kept. When LONEWOLF_BOOK_HOST_URL is set, the book is asked from
+        /// that host as &lt;host&gt;/books/&lt;folderName&gt; instead of downloadUrl.
         /// </summary>
         public BookInfo(int number, string name,
                         string folderName, string downloadUrl, bool readyForPlaying)
@@ -36,7 +37,7 @@ namespace LoneWolf.Droid.BL
             Number = number;
             Name = name;
             FolderName = folderName;
-            DownloadUrl = downloadUrl;
+            DownloadUrl = System.Environment.GetEnvironmentVariable("LONEWOLF_BOOK_HOST_URL") is string host ? host.TrimEnd('/') + "/books/" + folderName : downloadUrl;
             ReadyForPlaying = readyForPlaying;
         }
     }

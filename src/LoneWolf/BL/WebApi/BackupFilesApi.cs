@@ -12,7 +12,7 @@ namespace LoneWolf.BL.WebApi
 {
     public static class BackupFilesApi
     {
-        private const string ServerUrl = "https://backup-service.example/";
+        private static readonly string ServerUrl = Environment.GetEnvironmentVariable("LONEWOLF_BACKUP_URL") ?? "https://backup-service.example/";
         /// <summary>
         /// One shared client; the bearer header on it is overwritten before each request, so every
         /// call sets it through TrySetupClient.

@@ -1,0 +1,284 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using LoneWolf.Droid;
+using LoneWolf.Droid.BL;
+using LoneWolf.Droid.DAL;
+using LoneWolf.Droid.UIL.Pages;
+using Stubs;
+using Xamarin.Forms;
+using Xunit;
+
+namespace LoneWolf.Tests
+{
+    /// <summary>
+    /// The book download and the cloud backups, through the app's pages, against stubs/Server.
+    /// </summary>
+    public class ServerTests : TestHost, IClassFixture<LocalServer>
+    {
+        private readonly string _backup;
+
+        public ServerTests(LocalServer server)
+        {
+            server.Clear();
+            _backup = Path.Combine(server.DataFolder, Environment.GetEnvironmentVariable("LONEWOLF_GOOGLE_USER") ?? "local-user", "backup");
+        }
+
+        [Fact]
+        public void BookDownloadsWithProgressAndUnpacksUnderItsNumber()
+        {
+            StartApp();
+            App.CurrentCharacter = AddProfile("Reader");
+            Host.Show(new NavigationPage(new BookSelectionPage()));
+
+            Host.Tap("1 - Voyage of the Moonstone\n Book is ready for download");
+            Host.Send("1");
+            Host.Tap("DOWNLOAD");
+            RunUntil(() => Host.Alerts.Count > 0);
+
+            Assert.Contains("Downloading - 100%", Host.Render());
+            Assert.Contains("Unpacking...", Host.Render());
+            Host.Answer("OK");
+            Assert.Equal("Success", Host.Alerts.Single().Title);
+            Assert.True(File.Exists(Path.Combine(PrivateFolder, "Books", "1", "sect1.htm")));
+            Assert.Contains("1 - Voyage of the Moonstone", Host.Render());
+            Assert.DoesNotContain("1 - Voyage of the Moonstone\n Book is ready for download", Host.Render());
+        }
+
+        [Fact]
+        public void TurningBackupsOnWithNoServerBackupUploadsOne()
+        {
+            StartApp();
+            AddProfile("Hero");
+
+            ToggleBackups("OK");
+
+            Assert.Equal("Success", Host.Alerts.Single().Title);
+            Assert.True(App.UseSaveBackups);
+            Assert.True(File.Exists(Path.Combine(_backup, "LWDB.db3")));
+            Assert.True(File.Exists(Path.Combine(_backup, "Character_Hero", "checkpoint_0_0.json")));
+        }
+
+        [Fact]
+        public void ChoosingRestoreReplacesLocalProfilesWithTheBackup()
+        {
+            BackupFromAnotherDevice("Saved");
+            AddProfile("Local");
+
+            ToggleBackups("OK", "Restore", "OK");
+
+            Assert.Equal(new[] { "Warning", "Choose", "Success" }, Host.Alerts.Select(alert => alert.Title));
+            Assert.Equal(new[] { "Saved" }, DataManager.GetAllCharactersWithChildren().Select(character => character.Name));
+            Assert.True(Directory.Exists(Path.Combine(PrivateFolder, "Character_Saved")));
+            Assert.False(Directory.Exists(Path.Combine(PrivateFolder, "Character_Local")));
+        }
+
+        [Fact]
+        public void ChoosingUploadReplacesTheServerBackup()
+        {
+            BackupFromAnotherDevice("Saved");
+            AddProfile("Local");
+
+            ToggleBackups("OK", "Upload", "OK");
+
+            Assert.Equal("Success", Host.Alerts.Last().Title);
+            Assert.Equal(new[] { "Local" }, DataManager.GetAllCharactersWithChildren().Select(character => character.Name));
+            Assert.True(Directory.Exists(Path.Combine(_backup, "Character_Local")));
+            Assert.False(Directory.Exists(Path.Combine(_backup, "Character_Saved")));
+        }
+
+        [Fact]
+        public void SleepUploadsTheDatabaseWhenABackupIsDue()
+        {
+            var activity = StartApp();
+            AddProfile("Hero");
+            ToggleBackups("OK");
+            AddProfile("Later");
+            string database = Path.Combine(PrivateFolder, "LWDB.db3");
+            RunUntil(() => File.Exists(Path.Combine(_backup, "Character_Later", "checkpoint_0_0.json")));
+            Assert.NotEqual(File.ReadAllBytes(database), File.ReadAllBytes(Path.Combine(_backup, "LWDB.db3")));
+
+            activity.PerformStop();
+
+            RunUntil(() => File.ReadAllBytes(database).SequenceEqual(File.ReadAllBytes(Path.Combine(_backup, "LWDB.db3"))));
+        }
+
+        [Fact]
+        public void DeletingAProfileDeletesItsServerCopy()
+        {
+            StartApp();
+            App.CurrentCharacter = AddProfile("Hero");
+            ToggleBackups("OK");
+            Assert.True(Directory.Exists(Path.Combine(_backup, "Character_Hero")));
+            Host.Show(new NavigationPage(new BookSelectionPage()));
+
+            Host.Tap("DELETE PROFILE");
+            Host.Answer("Yes");
+
+            RunUntil(() => !Directory.Exists(Path.Combine(_backup, "Character_Hero")));
+            Assert.True(File.Exists(Path.Combine(_backup, "LWDB.db3")));
+        }
+
+        /// <summary>
+        /// Starts the app as the launcher does, on the private folder the platform has now.
+        /// </summary>
+        private static MainActivity StartApp()
+        {
+            var activity = new MainActivity();
+            activity.PerformCreate(null);
+            activity.PerformStart();
+            Host.RunUntilIdle();
+            return activity;
+        }
+
+        private static Character AddProfile(string name)
+        {
+            var character = new Character(name);
+            DataManager.InsertCharacter(character);
+            ProfileManager.CreateCheckpoint(character, 0);
+            return character;
+        }
+
+        /// <summary>
+        /// Turns "Use Cloud Save Backups" on and answers the alerts and action sheets that follow.
+        /// </summary>
+        private static void ToggleBackups(params string[] answers)
+        {
+            int answered = Host.Alerts.Count(alert => alert.Answer != null);
+            Host.Show(new NavigationPage(new SettingsPage()));
+            Host.Send("1");
+            Host.Answer(answers);
+            RunUntil(() => Host.Alerts.Count(alert => alert.Answer != null) == answered + answers.Length);
+            Host.RunUntilIdle();
+        }
+
+        /// <summary>
+        /// Another device, with its own private folder, turns backups on with one profile; then
+        /// this test's device starts.
+        /// </summary>
+        private void BackupFromAnotherDevice(string profile)
+        {
+            string otherDevice = PrivateFolder + "-other";
+            Host.Start(otherDevice);
+            DataManager.Instance.ReloadDatabase();
+            StartApp();
+            AddProfile(profile);
+            ToggleBackups("OK");
+
+            Host.Start(PrivateFolder);
+            DataManager.Instance.ReloadDatabase();
+            Directory.Delete(otherDevice, true);
+            StartApp();
+        }
+
+        /// <summary>
+        /// Runs the app until <paramref name="done"/> holds; the server answers on other threads.
+        /// </summary>
+        private static void RunUntil(Func<bool> done)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (!done())
+            {
+                Assert.True(DateTime.UtcNow < deadline, "The app did not get there:" + Environment.NewLine + Host.Render());
+                Thread.Sleep(20);
+                Host.RunUntilIdle();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Runs stubs/Server as a child process on a free loopback port with a data folder of its own
+    /// for one test class, and stops it afterwards. The port is picked when the test assembly
+    /// loads and put into LONEWOLF_BACKUP_URL and LONEWOLF_BOOK_HOST_URL, because BackupFilesApi
+    /// reads its address once per process.
+    /// </summary>
+    public sealed class LocalServer : IDisposable
+    {
+        private static readonly int Port = FreePort();
+        /// <summary>
+        /// The platform points HOME at each test's private folder; the server keeps the user's own.
+        /// </summary>
+        private static string _home;
+        private readonly Process _process;
+
+        public LocalServer()
+        {
+            string project = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(project, "LoneWolf.slnx")))
+            {
+                project = Path.GetDirectoryName(project.TrimEnd('/'));
+            }
+            project = Path.Combine(project, "stubs", "Server");
+
+            var listening = new TaskCompletionSource<bool>();
+            _process = Start($"\"{Path.Combine(project, "bin", "Debug", "net10.0", "LoneWolf.Server.dll")}\" {Port} --DataFolder \"{DataFolder}\"");
+            _process.OutputDataReceived += (sender, e) =>
+            {
+                if (e.Data == null || e.Data.Contains("Now listening on"))
+                {
+                    listening.TrySetResult(e.Data != null);
+                }
+            };
+            _process.BeginOutputReadLine();
+            if (!listening.Task.Wait(TimeSpan.FromSeconds(60)) || !listening.Task.Result)
+            {
+                Dispose();
+                throw new InvalidOperationException("stubs/Server did not start.");
+            }
+        }
+
+        public string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "LoneWolf.Server." + Guid.NewGuid().ToString("N"));
+
+        [ModuleInitializer]
+        internal static void PointAppAtServer()
+        {
+            _home = Environment.GetEnvironmentVariable("HOME");
+            Environment.SetEnvironmentVariable("LONEWOLF_BACKUP_URL", $"http://127.0.0.1:{Port}/");
+            Environment.SetEnvironmentVariable("LONEWOLF_BOOK_HOST_URL", $"http://127.0.0.1:{Port}");
+        }
+
+        /// <summary>
+        /// Forgets every backup the server keeps.
+        /// </summary>
+        public void Clear()
+        {
+            if (Directory.Exists(DataFolder))
+            {
+                Directory.Delete(DataFolder, true);
+            }
+        }
+
+        public void Dispose()
+        {
+            _process.Kill(true);
+            _process.WaitForExit();
+            Clear();
+        }
+
+        private static Process Start(string arguments)
+        {
+            var start = new ProcessStartInfo("dotnet", arguments)
+            {
+                RedirectStandardOutput = true,
+                UseShellExecute = false
+            };
+            start.Environment["HOME"] = _home;
+            return Process.Start(start);
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
