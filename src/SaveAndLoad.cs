@@ -3,6 +3,8 @@ using System.IO;
 using LoneWolf.Droid.Helpers;
 using System.IO.Compression;
 
+[assembly: Xamarin.Forms.Dependency(typeof(LoneWolf.Droid.SaveAndLoad))]
+
 namespace LoneWolf.Droid
 {
     /// <summary>

@@ -73,6 +73,7 @@ namespace Stubs
         private static readonly Queue<(ShownAlert Alert, Action<int> Resolve)> PendingAlerts = new Queue<(ShownAlert, Action<int>)>();
         private static readonly Queue<string> QueuedAnswers = new Queue<string>();
         private static readonly HashSet<Page> EnabledPages = new HashSet<Page>();
+        private static readonly HashSet<ScrollView> ScrollViews = new HashSet<ScrollView>();
         private static List<Page> _shownPages = new List<Page>();
         private static bool _servicesRegistered;
         private static FormsApplicationActivity _activity;
@@ -129,6 +130,7 @@ namespace Stubs
             PendingAlerts.Clear();
             QueuedAnswers.Clear();
             EnabledPages.Clear();
+            ScrollViews.Clear();
             _shownPages = new List<Page>();
             _activity = null;
             Ended = false;
@@ -690,6 +692,13 @@ namespace Stubs
                 page.IsPlatformEnabled = true;
             }
 
+            // As the Android renderer does, a scroll request is carried out at once and reported
+            // finished, so ScrollToAsync completes.
+            foreach (var scrollView in alive.SelectMany(Descendants).OfType<ScrollView>().Where(ScrollViews.Add).ToList())
+            {
+                scrollView.ScrollToRequested += (sender, e) => ((IScrollViewController)sender).SendScrollFinished();
+            }
+
             for (int round = 0; round < 10; round++)
             {
                 var visible = VisiblePages();
@@ -706,6 +715,18 @@ namespace Stubs
                 foreach (var page in visible.Where(page => !previous.Contains(page)))
                 {
                     page.SendAppearing();
+                }
+            }
+        }
+
+        private static IEnumerable<Element> Descendants(Element element)
+        {
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                yield return child;
+                foreach (var descendant in Descendants(child))
+                {
+                    yield return descendant;
                 }
             }
         }
