@@ -178,16 +178,29 @@ namespace LoneWolf.Tests
         }
 
         /// <summary>
-        /// Runs the app until <paramref name="done"/> holds; the server answers on other threads.
+        /// Runs the app until <paramref name="done"/> holds; the server answers on other threads,
+        /// and a file the server is still writing does not hold yet.
         /// </summary>
         private static void RunUntil(Func<bool> done)
         {
             var deadline = DateTime.UtcNow.AddSeconds(30);
-            while (!done())
+            while (!Holds(done))
             {
                 Assert.True(DateTime.UtcNow < deadline, "The app did not get there:" + Environment.NewLine + Host.Render());
                 Thread.Sleep(20);
                 Host.RunUntilIdle();
+            }
+        }
+
+        private static bool Holds(Func<bool> done)
+        {
+            try
+            {
+                return done();
+            }
+            catch (IOException)
+            {
+                return false;
             }
         }
     }
