@@ -284,6 +284,7 @@ namespace Stubs
         public static void RunUntilIdle()
         {
             Enter();
+            int busyWaits = 0;
             while (true)
             {
                 if (Loop.RunOne())
@@ -300,12 +301,18 @@ namespace Stubs
                 {
                     return;
                 }
-                if (!Loop.Wait(QuietTime, () => Loop.Operations <= 0))
+                var processorTime = ProcessorTime();
+                // Work the app runs off the loop (a file read, the JIT on a busy machine) keeps it
+                // from counting as quiet while the process still uses the processor.
+                if (!Loop.Wait(QuietTime, () => Loop.Operations <= 0)
+                    && (ProcessorTime() - processorTime < QuietTime / 8 || ++busyWaits > 25))
                 {
                     return;
                 }
             }
         }
+
+        private static TimeSpan ProcessorTime() => System.Diagnostics.Process.GetCurrentProcess().TotalProcessorTime;
 
         /// <summary>
         /// The console: prints the screen after each change and takes lines from

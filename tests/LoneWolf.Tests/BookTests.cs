@@ -43,15 +43,6 @@ namespace LoneWolf.Tests
             }
         }
 
-        protected static MainActivity StartApp()
-        {
-            var activity = new MainActivity();
-            activity.PerformCreate(null);
-            activity.PerformStart();
-            Host.RunUntilIdle();
-            return activity;
-        }
-
         /// <summary>
         /// A stored hero in book 1 with a Meal and checkpoints 0 (before character creation) and 1
         /// (section 1), standing at <paramref name="section"/>.
@@ -99,20 +90,6 @@ namespace LoneWolf.Tests
                 Host.Output = console;
             }
             return output.ToString();
-        }
-
-        /// <summary>
-        /// Runs the app until <paramref name="done"/> holds (rolls and servers answer late).
-        /// </summary>
-        protected static void RunUntil(Func<bool> done)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(30);
-            while (!done())
-            {
-                Assert.True(DateTime.UtcNow < deadline, "The app did not get there:" + Environment.NewLine + Host.Render());
-                Thread.Sleep(20);
-                Host.RunUntilIdle();
-            }
         }
     }
 

@@ -125,18 +125,6 @@ namespace LoneWolf.Tests
             Assert.True(File.Exists(Path.Combine(_backup, "LWDB.db3")));
         }
 
-        /// <summary>
-        /// Starts the app as the launcher does, on the private folder the platform has now.
-        /// </summary>
-        private static MainActivity StartApp()
-        {
-            var activity = new MainActivity();
-            activity.PerformCreate(null);
-            activity.PerformStart();
-            Host.RunUntilIdle();
-            return activity;
-        }
-
         private static Character AddProfile(string name)
         {
             var character = new Character(name);
@@ -175,33 +163,6 @@ namespace LoneWolf.Tests
             DataManager.Instance.ReloadDatabase();
             Directory.Delete(otherDevice, true);
             StartApp();
-        }
-
-        /// <summary>
-        /// Runs the app until <paramref name="done"/> holds; the server answers on other threads,
-        /// and a file the server is still writing does not hold yet.
-        /// </summary>
-        private static void RunUntil(Func<bool> done)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(30);
-            while (!Holds(done))
-            {
-                Assert.True(DateTime.UtcNow < deadline, "The app did not get there:" + Environment.NewLine + Host.Render());
-                Thread.Sleep(20);
-                Host.RunUntilIdle();
-            }
-        }
-
-        private static bool Holds(Func<bool> done)
-        {
-            try
-            {
-                return done();
-            }
-            catch (IOException)
-            {
-                return false;
-            }
         }
     }
 

@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Threading;
+using LoneWolf.Droid;
 using LoneWolf.Droid.DAL;
 using Stubs;
+using Xunit;
 
 namespace LoneWolf.Tests
 {
@@ -23,6 +26,45 @@ namespace LoneWolf.Tests
         /// The app's private files folder (Environment.SpecialFolder.Personal) for this test.
         /// </summary>
         protected string PrivateFolder { get; }
+
+        /// <summary>
+        /// Starts the app as the launcher does, on the private folder the platform has now.
+        /// </summary>
+        protected static MainActivity StartApp()
+        {
+            var activity = new MainActivity();
+            activity.PerformCreate(null);
+            activity.PerformStart();
+            Host.RunUntilIdle();
+            return activity;
+        }
+
+        /// <summary>
+        /// Runs the app until <paramref name="done"/> holds: rolls and servers answer late, and a
+        /// file the server is still writing does not hold yet.
+        /// </summary>
+        protected static void RunUntil(Func<bool> done)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (!Holds(done))
+            {
+                Assert.True(DateTime.UtcNow < deadline, "The app did not get there:" + Environment.NewLine + Host.Render());
+                Thread.Sleep(20);
+                Host.RunUntilIdle();
+            }
+        }
+
+        private static bool Holds(Func<bool> done)
+        {
+            try
+            {
+                return done();
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+        }
 
         public void Dispose()
         {
