@@ -112,7 +112,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
             FightButton fightButton = new FightButton("Eldenoran Horse-scouts", 34, 34, false, false, 2, SectionPage.CurrentSection);
             fightButton.Clicked += SectionPage.Fight_Clicked;
             // The two choices never open together. The first needs both GrandPathsmanship and at
-            // least KaiMaster2, and the second opens only when that pair is missing.
+            // least KaiGrandMasterSuperior, and the second opens only when that pair is missing.
             sectionArea.Children.Insert(++i, fightButton);
         }
 
