@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using LoneWolf.Droid;
 using LoneWolf.Droid.BL;
 using LoneWolf.Droid.DAL;
