@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using LoneWolf.Droid;
 using LoneWolf.Droid.BL;
 using LoneWolf.Droid.DAL;
@@ -102,6 +103,22 @@ namespace LoneWolf.Tests
             Assert.Empty(_hero.BackpackObs);
             Assert.True(_hero.Fights.Single().EnemyEND <= 0);
             Assert.InRange(_hero.EnduranceCurrent, 1, 30);
+        }
+
+        [Fact]
+        public void DaggerKeptAtSection184IsOfferedAndHeldInTheFight()
+        {
+            PlayAt(184);
+            Host.Tap("KEEP THE DAGGER");
+            PlayAt(6);
+            Host.Tap("FIGHT");
+            Host.Tap("Change Weapon");
+            Host.Answer("Dagger");
+            Host.Tap("Execute round");
+            RunUntil(() => Regex.IsMatch(Host.Render(), @"Random Number  Dock Thief\n\d+ \("));
+
+            Assert.Equal(new[] { "Dagger", "Empty-handed" }, Host.Alerts.Single(alert => alert.Title == "Change weapon").Buttons);
+            Assert.Equal("Dagger", _hero.EquippedWeapon?.Name);
         }
 
         [Fact]

@@ -609,7 +609,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
             //dagger and 9 GC
             var rowCounter = SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { true});
 
-            var itemButton = new ItemButton(new Item("Dagger", StorageType.Weapon, ItemStatus.Equip))
+            var itemButton = new ItemButton(new Item("Dagger", StorageType.Weapon, ItemStatus.Equip) { WeaponType = WeaponType.Dagger })
                              {
                                  Text = "KEEP THE DAGGER"
                              };
@@ -653,7 +653,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
             var items = new List<Item>
             {
-                new Item("Dagger", StorageType.Weapon, ItemStatus.Equip) { Price = 1},
+                new Item("Dagger", StorageType.Weapon, ItemStatus.Equip) { Price = 1, WeaponType = WeaponType.Dagger},
                 new Item("Scented Oil", StorageType.Backpack) { Price = 1},
                 new Item("3 Candles", StorageType.Backpack) { Price = 1},
                 new Item("Copper Cup", StorageType.Backpack) { Price = 1},
@@ -730,8 +730,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
             // Meals.
             var items = new List<Item>
             {
-                new Item("Sword", StorageType.Weapon, ItemStatus.Equip) { Price = 0},
-                new Item("Dagger", StorageType.Weapon, ItemStatus.Equip){ Price = 0},
+                new Item("Sword", StorageType.Weapon, ItemStatus.Equip) { Price = 0, WeaponType = WeaponType.Sword},
+                new Item("Dagger", StorageType.Weapon, ItemStatus.Equip){ Price = 0, WeaponType = WeaponType.Dagger},
                 new Item("Meal", StorageType.Backpack) { Price = 0},
                 new Item("Meal", StorageType.Backpack) { Price = 0},
             };
