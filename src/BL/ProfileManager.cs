@@ -142,7 +142,7 @@ namespace LoneWolf.Droid.BL
 
             if (App.UseSaveBackups)
             {
-                await BackupFilesApi.DeleteProfile(character.Name);
+                await UploadProfileChange(() => BackupFilesApi.DeleteProfile(character.Name));
             }
         }
 
@@ -153,8 +153,20 @@ namespace LoneWolf.Droid.BL
             if (App.UseSaveBackups)
             {
                 // Not awaited: the upload catches and reports its own failures.
-                _ = BackupFilesApi.UploadFileForProfile(text, fileName, character.Name);
+                _ = UploadProfileChange(() => BackupFilesApi.UploadFileForProfile(text, fileName, character.Name));
             }
+        }
+
+        /// <summary>
+        /// Sends a profile change only when this device may upload, as OnSleep does. A change that
+        /// is not sent, or one sent after an earlier one that was not, leaves the last backup not
+        /// done, so the next upload on sleep sends the whole backup.
+        /// </summary>
+        private static async Task UploadProfileChange(Func<Task<Response>> upload)
+        {
+            bool done = App.LastBackupDone;
+            App.LastBackupDone = false;
+            App.LastBackupDone = await CheckBackupStatus(false) && (await upload()).IsSuccessful && done;
         }
 
         /// <summary>
@@ -232,10 +244,16 @@ namespace LoneWolf.Droid.BL
         }
 
         /// <summary>
-        /// Sends the database file to the backup.
+        /// Sends the database file to the backup, or the whole backup when the last one did not
+        /// get through, so that the profile files that were not sent go with it.
         /// </summary>
         public static async Task UploadDatabase()
         {
+            if (!App.LastBackupDone)
+            {
+                await UploadFullBackup();
+                return;
+            }
             await BackupFilesApi.UploadFile(LoneWolfDatabase.DatabaseFilePath, DatabaseFileName);
         }
 

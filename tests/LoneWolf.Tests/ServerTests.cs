@@ -21,10 +21,12 @@ namespace LoneWolf.Tests
     /// </summary>
     public class ServerTests : TestHost, IClassFixture<LocalServer>
     {
+        private readonly LocalServer _server;
         private readonly string _backup;
 
         public ServerTests(LocalServer server)
         {
+            _server = server;
             server.Clear();
             _backup = Path.Combine(server.DataFolder, Environment.GetEnvironmentVariable("LONEWOLF_GOOGLE_USER") ?? "local-user", "backup");
         }
@@ -67,7 +69,7 @@ namespace LoneWolf.Tests
         [Fact]
         public void ChoosingRestoreReplacesLocalProfilesWithTheBackup()
         {
-            BackupFromAnotherDevice("Saved");
+            BackupFromAnotherDevice("Saved", "OK");
             AddProfile("Local");
 
             ToggleBackups("OK", "Restore", "OK");
@@ -81,7 +83,7 @@ namespace LoneWolf.Tests
         [Fact]
         public void ChoosingUploadReplacesTheServerBackup()
         {
-            BackupFromAnotherDevice("Saved");
+            BackupFromAnotherDevice("Saved", "OK");
             AddProfile("Local");
 
             ToggleBackups("OK", "Upload", "OK");
@@ -124,6 +126,60 @@ namespace LoneWolf.Tests
             Assert.True(File.Exists(Path.Combine(_backup, "LWDB.db3")));
         }
 
+        [Fact]
+        public void GameSavedWhileTheServerIsDownIsSentOnTheNextSleep()
+        {
+            var activity = StartApp();
+            var hero = AddProfile("Hero");
+            ToggleBackups("OK");
+            var log = new StringWriter();
+            var console = Console.Error;
+            Console.SetError(log);
+            _server.Stop();
+            try
+            {
+                ProfileManager.SaveGame(hero, 2);
+                RunUntil(() => log.ToString().Contains("MethodName=LastBackupTimestamp"));
+            }
+            finally
+            {
+                Console.SetError(console);
+                _server.Start();
+            }
+
+            activity.PerformStop();
+
+            RunUntil(() => File.Exists(Path.Combine(_backup, "Character_Hero", "savedgame.json")));
+        }
+
+        [Fact]
+        public void DeviceWithAnOlderBackupChangesNothingOnTheServer()
+        {
+            StartApp();
+            AddProfile("Hero");
+            ToggleBackups("OK");
+            var activity = BackupFromAnotherDevice("Saved", "OK", "Upload", "OK");
+            Host.Answer("OK");
+            Assert.Equal("Newer backup on the server", Host.Alerts.Single().Title);
+            var server = ServerFiles();
+
+            ProfileManager.SaveGame(DataManager.GetAllCharactersWithChildren().Single(), 2);
+            activity.PerformStop();
+            Host.RunUntilIdle();
+
+            Assert.Equal(server, ServerFiles());
+        }
+
+        /// <summary>
+        /// The user's files on the server (the backup and its timestamp), each with its content.
+        /// </summary>
+        private string[] ServerFiles()
+        {
+            string user = Path.GetDirectoryName(_backup);
+            return Directory.GetFiles(user, "*", SearchOption.AllDirectories)
+                .Select(file => Path.GetRelativePath(user, file) + " " + Convert.ToBase64String(File.ReadAllBytes(file))).OrderBy(file => file).ToArray();
+        }
+
         private static Character AddProfile(string name)
         {
             var character = new Character(name);
@@ -146,22 +202,22 @@ namespace LoneWolf.Tests
         }
 
         /// <summary>
-        /// Another device, with its own private folder, turns backups on with one profile; then
-        /// this test's device starts.
+        /// Another device, with its own private folder, turns backups on with one profile,
+        /// answering with <paramref name="answers"/>; then this test's device starts.
         /// </summary>
-        private void BackupFromAnotherDevice(string profile)
+        private MainActivity BackupFromAnotherDevice(string profile, params string[] answers)
         {
             string otherDevice = PrivateFolder + "-other";
             Host.Start(otherDevice);
             DataManager.Instance.ReloadDatabase();
             StartApp();
             AddProfile(profile);
-            ToggleBackups("OK");
+            ToggleBackups(answers);
 
             Host.Start(PrivateFolder);
             DataManager.Instance.ReloadDatabase();
             Directory.Delete(otherDevice, true);
-            StartApp();
+            return StartApp();
         }
     }
 
@@ -178,9 +234,19 @@ namespace LoneWolf.Tests
         /// The platform points HOME at each test's private folder; the server keeps the user's own.
         /// </summary>
         private static string _home;
-        private readonly Process _process;
+        private Process _process;
 
         public LocalServer()
+        {
+            Start();
+        }
+
+        public string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "LoneWolf.Server." + Guid.NewGuid().ToString("N"));
+
+        /// <summary>
+        /// Starts the server on the port the app was pointed at, keeping the backups it had.
+        /// </summary>
+        public void Start()
         {
             string project = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(project, "LoneWolf.slnx")))
@@ -206,7 +272,14 @@ namespace LoneWolf.Tests
             }
         }
 
-        public string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "LoneWolf.Server." + Guid.NewGuid().ToString("N"));
+        /// <summary>
+        /// Stops the server, so the app can't reach it.
+        /// </summary>
+        public void Stop()
+        {
+            _process.Kill(true);
+            _process.WaitForExit();
+        }
 
         [ModuleInitializer]
         internal static void PointAppAtServer()
@@ -229,8 +302,7 @@ namespace LoneWolf.Tests
 
         public void Dispose()
         {
-            _process.Kill(true);
-            _process.WaitForExit();
+            Stop();
             Clear();
         }
 
