@@ -173,7 +173,7 @@ namespace Stubs
         {
             Enter();
             _activity = activity;
-            Application.SetCurrentApplication(application);
+            SetCurrentApplication(application);
             Sync();
         }
 
@@ -186,10 +186,28 @@ namespace Stubs
             Enter();
             if (Application.Current == null)
             {
-                Application.SetCurrentApplication(new Application());
+                SetCurrentApplication(new Application());
             }
             Application.Current.MainPage = page;
             RunUntilIdle();
+        }
+
+        /// <summary>
+        /// Makes <paramref name="application"/> the current one. As on Android, where a new main
+        /// page gets the window and the modal pages of the old one go with it, its modal pages are
+        /// closed whenever its main page changes.
+        /// </summary>
+        private static void SetCurrentApplication(Application application)
+        {
+            application.PropertyChanged += (sender, e) =>
+            {
+                var navigation = application.MainPage?.Navigation;
+                while (e.PropertyName == nameof(Application.MainPage) && navigation?.ModalStack.Count > 0)
+                {
+                    navigation.PopModalAsync(false);
+                }
+            };
+            Application.SetCurrentApplication(application);
         }
 
         /// <summary>
