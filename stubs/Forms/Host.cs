@@ -321,9 +321,10 @@ namespace Stubs
                 }
                 var processorTime = ProcessorTime();
                 // Work the app runs off the loop (a file read, the JIT on a busy machine) keeps it
-                // from counting as quiet while the process still uses the processor.
+                // from counting as quiet while the process still uses the processor, or while that
+                // work still waits in the thread pool's queue for a thread.
                 if (!Loop.Wait(QuietTime, () => Loop.Operations <= 0)
-                    && (ProcessorTime() - processorTime < QuietTime / 8 || ++busyWaits > 25))
+                    && ((ProcessorTime() - processorTime < QuietTime / 8 && ThreadPool.PendingWorkItemCount == 0) || ++busyWaits > 25))
                 {
                     return;
                 }
