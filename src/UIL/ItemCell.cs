@@ -161,11 +161,15 @@ namespace LoneWolf.Droid.UIL
 
             if (_item != null && (_item.ItemStatus == ItemStatus.Use || _item.ItemStatus == ItemStatus.Equip))
             {
-                // The text is set to "Unequip" only for the equipped weapon. For other items the
-                // bound ItemStatus text stays in place.
+                // "Unequip" for the equipped weapon, else the item's status. Setting the text
+                // replaces the ItemStatus binding, so a reused cell sets it for every item.
                 if (_item == _character.EquippedWeapon)
                 {
                     _actionButton.Text = "Unequip";
+                }
+                else
+                {
+                    _actionButton.Text = _item.ItemStatus.ToString();
                 }
                 _actionButton.IsVisible = true;
                 return;

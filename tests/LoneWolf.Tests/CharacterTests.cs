@@ -5,8 +5,10 @@ using LoneWolf.Droid;
 using LoneWolf.Droid.BL;
 using LoneWolf.Droid.DAL;
 using LoneWolf.Droid.Helpers;
+using LoneWolf.Droid.UIL;
 using LoneWolf.Droid.UIL.Pages;
 using Stubs;
+using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xunit;
 
@@ -79,6 +81,25 @@ namespace LoneWolf.Tests
         }
 
         [Fact]
+        public void ReusedItemRowOffersToEquipTheWeaponItShowsNow()
+        {
+            var axe = new Item("Axe", StorageType.Weapon, ItemStatus.Equip) { WeaponType = WeaponType.Axe };
+            _hero.AddItemRange(new List<Item> { Sword(), axe });
+            _hero.EquipWeapon(_hero.WeaponsObs[0]);
+            var cell = new ItemCell(new SfListView { ItemsSource = _hero.WeaponsObs });
+            var actionButton = ((StackLayout)((StackLayout)cell.View).Children[0]).Children.OfType<Button>().Last();
+
+            cell.BindingContext = _hero.WeaponsObs[0];
+            Assert.Equal("Unequip", actionButton.Text);
+            cell.BindingContext = axe;
+            actionButton.SendClicked();
+            Host.Answer("OK");
+
+            Assert.Equal("Equip", actionButton.Text);
+            Assert.Equal("Sword", _hero.EquippedWeapon.Name);
+        }
+
+        [Fact]
         public void MarketRefusesAnItemWithoutRoomAndTakesNoPayment()
         {
             _hero.GoldCrowns = 10;
@@ -94,6 +115,53 @@ namespace LoneWolf.Tests
             Assert.Equal("You are carrying the maximum number of backpack items (8)", Host.Alerts.Single().Message);
             Assert.Equal(new[] { "Meal", "Rope" }, _hero.BackpackObs.Select(it => it.Name).Distinct());
             Assert.Equal(7, _hero.GoldCrowns);
+        }
+
+        [Fact]
+        public void MarketButtonsFollowTheRoomForArrowsAndTheCoinsLeft()
+        {
+            _hero.GoldCrowns = 3;
+            _hero.AddItem(Item.CreateQuiver());
+            _hero.Arrows = 6;
+            var closed = new TaskCompletionSource<bool>();
+            var items = new List<Item> { new Item("Rope", StorageType.Backpack) { Price = 2 }, new Item("Blanket", StorageType.Backpack) { Price = 4 } };
+            Host.Show(new NavigationPage(new MarketPage(closed, items, new List<int> { 3, 1 }, true, null, 2)));
+
+            Host.Tap("1 Gold (3 remaining)");
+            Host.Answer("OK");
+            Assert.Equal("Not enough space", Host.Alerts.Single().Title);
+            _hero.Arrows = 5;
+            Host.Tap("1 Gold (3 remaining)");
+            Assert.Equal((6, 2), (_hero.Arrows, _hero.GoldCrowns));
+            Host.Tap("2 Gold");
+
+            // The last coins went on the rope: neither the blanket nor another arrow can be paid.
+            Assert.Equal(0, _hero.GoldCrowns);
+            Assert.Contains("4 Gold (disabled)", Host.Render());
+            Assert.Contains("1 Gold (2 remaining) (disabled)", Host.Render());
+        }
+
+        [Fact]
+        public void SellingPageClosesOnceWhenReturnIsTappedTwice()
+        {
+            _hero.AddItemRange(new List<Item> { Meal(), Sword() });
+            var closed = new TaskCompletionSource<bool>();
+            var prices = new Dictionary<StorageType, int> { { StorageType.Backpack, 2 }, { StorageType.Weapon, 5 } };
+            var page = new ItemRemovalPage(_hero.Items.ToList(), null, prices, null, closed, CurrencyTypes.GoldCrowns, false);
+            Host.Page.Navigation.PushModalAsync(new ContentPage { Title = "Market" });
+            Host.Page.Navigation.PushModalAsync(page);
+            Host.RunUntilIdle();
+
+            Host.Tap("SELL FOR 5 Gold");
+            var returnButton = ((StackLayout)((ScrollView)page.Content).Content).Children.OfType<Button>().Single(button => button.Text == "RETURN");
+            returnButton.SendClicked();
+            returnButton.SendClicked();
+            Host.RunUntilIdle();
+
+            Assert.Equal(TaskStatus.RanToCompletion, closed.Task.Status);
+            Assert.Equal("Market", Host.Page.Title);
+            Assert.Equal(5, _hero.GoldCrowns);
+            Assert.Equal(new[] { "Meal" }, _hero.Items.Select(item => item.Name));
         }
 
         [Fact]

@@ -128,9 +128,13 @@ namespace LoneWolf.Droid.UIL.Pages
         private void ReturnButton_Clicked(object sender, System.EventArgs e)
         {
             // The modal is popped without awaiting and the result is set straight away, so the
-            // awaiting caller may resume before the pop finishes.
-            Navigation.PopModalAsync();
-            _tcs.SetResult(true);
+            // awaiting caller may resume before the pop finishes. A second tap before the pop
+            // completes finds the result set and does nothing.
+            if (!_tcs.Task.IsCompleted)
+            {
+                Navigation.PopModalAsync();
+                _tcs.SetResult(true);
+            }
         }
 
         /// <summary>

@@ -91,7 +91,7 @@ namespace LoneWolf.Droid.UIL.Pages
             if (sellButton != null)
             {
                 // The sell button stays disabled after the removal page closes; RefreshButtons
-                // only updates item buttons.
+                // only updates the item and arrow buttons.
                 sellButton.Clicked += async (sender, args) =>
                 {
                     ItemRemovalButton button = sender as ItemRemovalButton;
@@ -289,8 +289,11 @@ namespace LoneWolf.Droid.UIL.Pages
             }
             else
             {
-                // The button is not re-enabled on this path, so it stays disabled after the alert.
+                // The button is enabled again after the alert, so arrows can be taken once there is
+                // room.
                 await DisplayAlert("Not enough space", "You are carrying the maximum number of arrows", "OK");
+
+                button.IsEnabled = true;
 
                 return;
             }
@@ -311,7 +314,8 @@ namespace LoneWolf.Droid.UIL.Pages
                 }
                 else
                 {
-                    button.Text = $"{button.ArrowPrice} Gold ({button.ArrowsRemaining} remaining)";
+                    var shownCurrency = CurrencyHelper.CanPayInCurrencies(_character, button.ArrowPrice, UsableCurrencies).DefaultIfEmpty(UsableCurrencies[0]).First();
+                    button.Text = $"{button.ArrowPrice / CurrencyHelper.GetCurrencyExchangeRate(shownCurrency)} {EnumUtils.StringValueOf(shownCurrency)} ({button.ArrowsRemaining} remaining)";
                 }
             }
 
@@ -486,18 +490,24 @@ namespace LoneWolf.Droid.UIL.Pages
             foreach (var itemButton in ItemButtons.Where(itemButton =>
                 itemButton.Text != "ADDED" && itemButton.Text != "BOUGHT"))
             {
-                // With a maximum set, only the count of taken items decides enabling and
-                // affordability is not checked again; with zero there is no limit and each button
-                // depends only on whether a usable currency covers its price.
+                // Each button needs a usable currency that covers its price; with a maximum set,
+                // the count of taken items must also be below it (zero means no limit).
+                itemButton.CanPayInCurrencies = CurrencyHelper.CanPayInCurrenciesString(_character, itemButton.Item.Price, UsableCurrencies);
                 if (MaxItems != 0)
                 {
-                    itemButton.IsEnabled = ItemCounter < MaxItems;
+                    itemButton.IsEnabled = ItemCounter < MaxItems && itemButton.CanPayInCurrencies.Count != 0;
                 }
                 else
                 {
-                    itemButton.CanPayInCurrencies = CurrencyHelper.CanPayInCurrenciesString(_character, itemButton.Item.Price, UsableCurrencies);
                     itemButton.IsEnabled = itemButton.CanPayInCurrencies.Count != 0;
                 }
+            }
+
+            // A purchase may leave too little for the arrows, or a sale enough for them.
+            if (ArrowsButton != null && ArrowsButton.ArrowPrice != 0 && ArrowsButton.ArrowsRemaining != 0)
+            {
+                ArrowsButton.CanPayInCurrencies = CurrencyHelper.CanPayInCurrenciesString(_character, ArrowsButton.ArrowPrice, UsableCurrencies);
+                ArrowsButton.IsEnabled = ArrowsButton.CanPayInCurrencies.Count != 0;
             }
         }
 
