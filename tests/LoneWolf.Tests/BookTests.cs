@@ -169,6 +169,28 @@ namespace LoneWolf.Tests
         }
 
         [Fact]
+        public void QuickCharacterStartsEvenWithoutTheEquipmentText()
+        {
+            File.Delete(Path.Combine(PrivateFolder, "Books", "1", "equipmnt.htm"));
+            var hero = new Character("Novice") { CurrentBook = 1 };
+            DataManager.InsertCharacter(hero);
+            App.CurrentCharacter = hero;
+            StartApp();
+            Application.Current.MainPage = new NavigationPage(new CharacterCreationPage());
+            Host.RunUntilIdle();
+
+            Host.Tap("QUICK CHARACTER");
+            Assert.Contains("The Story So Far...", Host.Render());
+            Host.Tap("NEXT");
+            Host.Tap("GO TO SECTION 1");
+
+            Assert.Equal(1, Assert.IsType<SectionPage>(Host.Page).CurrentSection);
+            var stored = DataManager.GetCharacterWithChildren(hero.Id);
+            Assert.Equal((32, 33, 25, 6), (stored.CombatSkillBase, stored.EnduranceBase, stored.GoldCrowns, stored.Arrows));
+            Assert.Equal("Kaistar", stored.Items.Single(item => item.IsEquipped).Name);
+        }
+
+        [Fact]
         public void CustomCharacterIsCreatedFromTheBooksPagesUpToSectionOne()
         {
             var hero = new Character("Novice") { CurrentBook = 1 };

@@ -39,6 +39,22 @@ namespace LoneWolf.Tests
         }
 
         [Fact]
+        public void ProfileNameIsCutToFifteenCharactersAndNeedsMoreThanSpaces()
+        {
+            StartApp();
+            Host.Tap("CREATE NEW PROFILE");
+
+            Host.Type("   ");
+            Assert.Throws<InputException>(() => Host.Tap("NEXT"));
+            Host.Type("_");
+            Assert.Throws<InputException>(() => Host.Tap("NEXT"));
+            Host.Type("Swift Dancer Kai_");
+            Host.Tap("NEXT");
+
+            Assert.Equal(new[] { "Swift Dancer Ka" }, DataManager.GetAllCharactersWithChildren().Select(character => character.Name));
+        }
+
+        [Fact]
         public void ChosenProfileIsLoadedForBookSelection()
         {
             var hero = Hero(4);

@@ -396,7 +396,10 @@ namespace LoneWolf.Droid.UIL.Pages
             // button.
             HtmlNode mainText2 = await GetMainText("equipmnt.htm");
             StackLayout equipmentRulesLayout = new StackLayout();
-            CreateEquipmentUsageLayout(mainText2, equipmentRulesLayout);
+            if (mainText2 != null)
+            {
+                CreateEquipmentUsageLayout(mainText2, equipmentRulesLayout);
+            }
                 equipmentRulesButton.Clicked += async (sender, args) =>
                 {
                     await Navigation.PushAsync(new EmptyScrollPage(equipmentRulesLayout, "Equipment"));
@@ -1417,19 +1420,19 @@ namespace LoneWolf.Droid.UIL.Pages
         }
 
         /// <summary>
-        /// Scrolls to the top, then swaps in a new layout so each step starts empty. The new layout
+        /// Swaps in a new layout so each step starts empty, then scrolls to the top. The new layout
         /// does not copy the constructor's spacing of 15.
         /// </summary>
         private async void ClearView()
         {
-            // The layout is replaced only after this await, since the method is async void and
-            // callers do not wait for it.
-            await _mainScrollView.ScrollToAsync(0, 0, false);
+            // The layout is replaced before the await, since the method is async void and callers
+            // add to the new layout right after calling it.
             _mainLayout = new StackLayout
             {
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
             _mainScrollView.Content = _mainLayout;
+            await _mainScrollView.ScrollToAsync(0, 0, false);
         }
 
         private void CheckItemsState()

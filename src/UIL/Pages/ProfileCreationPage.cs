@@ -142,10 +142,10 @@ namespace LoneWolf.Droid.UIL.Pages
 
             // Uses the event's new value rather than the trimmed text, so the button state may
             // briefly reflect the untrimmed input until the re-raised event corrects it.
-            _nameNextButton.IsEnabled = !string.IsNullOrEmpty(newStr);
+            // Whitespace-only input leaves NEXT disabled, since Trim would save an empty name.
+            _nameNextButton.IsEnabled = !string.IsNullOrWhiteSpace(newStr);
 
-            // Stores the raw new value; whitespace-only input enables NEXT, and after Trim the
-            // saved name can be empty.
+            // Stores the raw new value; the re-raised event stores the trimmed one afterwards.
             _profileName = e.NewTextValue;
         }
 
