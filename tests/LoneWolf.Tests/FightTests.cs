@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Threading;
 using LoneWolf.Droid;
 using LoneWolf.Droid.BL;
+using LoneWolf.Droid.UIL.Pages;
 using Stubs;
 using Xamarin.Forms;
 using Xunit;
@@ -112,6 +116,43 @@ namespace LoneWolf.Tests
 
             Assert.Equal(0, fight.EnduranceImmunity);
             Assert.Equal(28, _hero.EnduranceCurrent);
+        }
+
+        [Fact]
+        public void DelayedCombatSkillChangeLastsItsRounds()
+        {
+            var fightPage = new FightPage("Guard", 20, 50, false, false, -4, 1, 1, new TaskCompletionSource<bool>(), 1, new Dictionary<FightType, HashSet<int>>());
+            Host.Page.Navigation.PushModalAsync(fightPage);
+            Host.RunUntilIdle();
+
+            Host.Tap("Execute round");
+            Host.Tap("5");
+            RunUntil(() => Host.Alerts.Count == 1);
+            Host.Answer("OK");
+            Assert.Equal(26, _hero.CombatSkillCurrent);
+            Host.Tap("Execute round");
+            Host.Tap("5");
+            RunUntil(() => Host.Alerts.Count == 2);
+            Host.Answer("OK");
+
+            Assert.Equal(new[] { "Combat skill modifier applied", "Combat skill restored to default value" }, Host.Alerts.Select(alert => alert.Message));
+            Assert.Equal(30, _hero.CombatSkillCurrent);
+        }
+
+        [Fact]
+        public void MalavanRaisesTheMindblastBonusAndIsUsedUp()
+        {
+            _hero.Disciplines.Add(Disciplines.KaiSurge);
+            _hero.AddItem(Item.CreatePotionOfMalavan());
+            Host.Page.Navigation.PushModalAsync(new FightPage("Guard", 20, 50, false, false, 0, 0, false, 0, new TaskCompletionSource<bool>(), 1, new Dictionary<FightType, HashSet<int>>()));
+            Host.RunUntilIdle();
+
+            Host.Tap("Use Items");
+            Host.Answer("Potion of Malavan +2 CS Psychic");
+
+            Assert.False(_hero.HasItem("Potion of Malavan"));
+            Assert.Equal(new[] { ("Mindblast", 6) }, _hero.StatsModifiers.Select(modifier => (modifier.Name, modifier.ModifierValue)));
+            Assert.Contains("CS  [1] 36", Host.Render());
         }
 
         [Theory]

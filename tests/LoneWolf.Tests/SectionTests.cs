@@ -172,6 +172,20 @@ namespace LoneWolf.Tests
         }
 
         [Fact]
+        public void TimedRiddleClosesWithThePageOpenOnItWhenTheTimeIsUp()
+        {
+            PlayAt(2);
+            var sectionPage = Assert.IsType<SectionPage>(Host.Page);
+            sectionPage.Navigation.PushModalAsync(new RiddlePage("How many gates has the city?", true, 2, sectionPage, 23, null));
+            Host.RunUntilIdle();
+
+            Host.Tap("VIEW KAI LEVELS");
+            RunUntil(() => !(Host.Page is KaiLevelsPage));
+
+            Assert.Same(sectionPage, Host.Page);
+        }
+
+        [Fact]
         public void CombatRulesShowTheResultsTable()
         {
             PlayAt(2);

@@ -1387,6 +1387,8 @@ namespace LoneWolf.Droid.UIL.Pages
                 {
                     await DisplayAlert("CS change", "Combat skill modifier applied", "OK");
                     _character.TryAddStatsModifier(new StatsModifier("Current fight modifier", "CS", _delayedChangeCs), false);
+                    // Restored like an immediate change once its length in rounds has passed.
+                    _changeLength = _fight.Rounds + _delayedChangeLength;
                     ReBindValues();
                 }
 

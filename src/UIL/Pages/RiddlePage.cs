@@ -130,11 +130,15 @@ namespace LoneWolf.Droid.UIL.Pages
             // false and stops the timer.
             _counter--;
             _counterLabel.Text = _counter.ToString();
-            // With a time limit of 5, the fifth tick reaches 0 and closes the page; the
-            // _timerStatus check avoids a second pop after an answer already closed it.
+            // With a time limit of 5, the fifth tick reaches 0 and closes the page, with the map or
+            // Kai pages opened on top of it; the _timerStatus check avoids a second pop after an
+            // answer already closed it.
             if (_timerStatus && _counter == 0)
             {
-                Navigation.PopModalAsync();
+                while (Navigation.ModalStack.Contains(this))
+                {
+                    Navigation.PopModalAsync();
+                }
                 return false;
             }
 
