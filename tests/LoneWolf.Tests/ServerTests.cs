@@ -67,6 +67,23 @@ namespace LoneWolf.Tests
         }
 
         [Fact]
+        public void BackupsStayOffWhenTheServerCannotStoreTheUpload()
+        {
+            StartApp();
+            AddProfile("Hero");
+            // A file where the server keeps the backup folder: no backup is found, and the upload
+            // can't be stored.
+            Directory.CreateDirectory(Path.GetDirectoryName(_backup));
+            File.WriteAllText(_backup, "");
+
+            ToggleBackups("OK");
+
+            Assert.Equal("Error while uploading backup to the server. Please try again later.", Host.Alerts.Single().Message);
+            Assert.Contains("Use Cloud Save Backups  [1] switch: off", Host.Render());
+            Assert.False(App.UseSaveBackups);
+        }
+
+        [Fact]
         public void ChoosingRestoreReplacesLocalProfilesWithTheBackup()
         {
             BackupFromAnotherDevice("Saved", "OK");

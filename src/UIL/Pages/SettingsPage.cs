@@ -183,9 +183,9 @@ namespace LoneWolf.Droid.UIL.Pages
                 }
 
                 // This is reached only when no step returned early. After a failed step the
-                // handler has already run again with false, so this later write of true overrides
-                // the false it saved.
-                App.UseSaveBackups = e.Value;
+                // handler has already run again with false, so the switch's state, not e.Value, is
+                // saved.
+                App.UseSaveBackups = ((Switch)sender).IsToggled;
             };
 
             StackLayout backupsSwitchLayout = new StackLayout
