@@ -101,9 +101,9 @@ namespace LoneWolf.Droid
 
             CreateDirectory(destination);
 
-            // ExtractToDirectory throws if a file in the archive already exists in the
-            // destination, so downloading the same book again over an existing folder fails.
-            ZipFile.ExtractToDirectory(filePath, destination);
+            // Files left in the destination by an earlier or interrupted extraction are
+            // overwritten.
+            ZipFile.ExtractToDirectory(filePath, destination, true);
 
             File.Delete(filePath);
 

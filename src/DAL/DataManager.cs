@@ -82,6 +82,7 @@ namespace LoneWolf.Droid.DAL
 
         public void ReloadDatabase()
         {
+            _database.Close();
             _database = new LoneWolfDatabase(LoneWolfDatabase.DatabaseFilePath);
         }
     }

@@ -215,7 +215,7 @@ namespace LoneWolf.Droid.Helpers
                     // KaiWeaponType selects the situational bonus.
                     WeaponType = WeaponType.Axe,
                     KaiWeaponType = FightType.Reptilian,
-                    Description = "Your Kai Weapon (Axe). Your Kai Weapon (Axe). Additional +1 CS versus reptilian enemies."
+                    Description = "Your Kai Weapon (Axe). Additional +1 CS versus reptilian enemies."
                 },
                 new Item("Alema", StorageType.Special, ItemStatus.Equip, 5)
                 {

@@ -296,7 +296,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
             SectionParser.CreateSpecialSection(
                 sectionSpecialHtml,
                 sectionArea,
-                new List<bool> { hasAlchemy && hasHighKaiMastery, hasNexus, hasSabitoRoot, !(hasAlchemy && hasHighKaiMastery) && !hasSabitoRoot }
+                new List<bool> { hasAlchemy && hasHighKaiMastery, hasNexus, hasSabitoRoot, !(hasAlchemy && hasHighKaiMastery) && !hasNexus && !hasSabitoRoot }
             );
         }
 

@@ -1473,10 +1473,11 @@ namespace LoneWolf.Droid.BL.SpecialSections
         public void ParseSection325(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
         {
             // Builds the section as 71, then overrides the state that call set. This order is
-            // required, because 71 sets the Qui-Ling flag that is cleared next.
+            // required, because 71 sets the Qui-Ling flag, which is then set back to whether 71
+            // itself is in the history.
             ParseSection71(enumerable, sectionArea);
             _zianZuVisited = true;
-            _quiLingVisited = false;
+            _quiLingVisited = _character.SectionHistory.Contains("9-71");
             // The first choice leads to 13, so it opens only if 13 has not been visited. This
             // overrides the flag that ParseSection71 passed.
             SectionPage.NextSectionButtons[0].IsEnabled = !_shauZauVisited;

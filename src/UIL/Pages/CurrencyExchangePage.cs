@@ -193,7 +193,7 @@ namespace LoneWolf.Droid.UIL.Pages
                     break;
             }
 
-            currencySlider.AmmountLabel.Text = EnumUtils.StringValueOf(currencySlider.Currency) + " - " + currencySlider.Value.ToString();
+            currencySlider.AmmountLabel.Text = EnumUtils.StringValueOf(currencySlider.Currency) + " - " + (currencySlider.Maximum - currencySlider.Value).ToString();
             SetExchangedCoins(Convert.ToInt32(currencySlider.Value));
         }
 

@@ -420,6 +420,7 @@ namespace LoneWolf.Droid.UIL.Pages
             if(Character.CurrentBook == 9 && CurrentSection == 105)
             {
                 NextSectionButtons[0].IsEnabled = true;
+                ResetPageTitle();
                 return;
             }
 

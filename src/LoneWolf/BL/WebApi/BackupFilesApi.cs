@@ -95,9 +95,9 @@ namespace LoneWolf.BL.WebApi
                     return response;
                 }
 
-                // The profile name is prefixed but not URL-encoded, so characters such as '&' or
-                // spaces go into the query as they are.
-                string url = $"api/Files/UploadFileForProfile?profileName={GetPrefixedProfileName(profileName)}&unixTimeStamp={timestamp}";
+                // The prefixed profile name is URL-encoded, so characters such as '&' or spaces
+                // reach the server as they are.
+                string url = $"api/Files/UploadFileForProfile?profileName={Uri.EscapeDataString(GetPrefixedProfileName(profileName))}&unixTimeStamp={timestamp}";
                 HttpContent fileContent = new StringContent(jsonText);
                 fileContent.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data") { Name = "file", FileName = fileName };
                 fileContent.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
@@ -199,7 +199,7 @@ namespace LoneWolf.BL.WebApi
                     return response;
                 }
 
-                string url = $"/api/Files/DeleteProfile?profileName={GetPrefixedProfileName(profileName)}&unixTimeStamp={timestamp}";
+                string url = $"/api/Files/DeleteProfile?profileName={Uri.EscapeDataString(GetPrefixedProfileName(profileName))}&unixTimeStamp={timestamp}";
 
                 HttpResponseMessage serverResponse = await Client.DeleteAsync(url);
                 CheckForErrors(serverResponse, response);
