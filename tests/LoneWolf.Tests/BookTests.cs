@@ -168,16 +168,25 @@ namespace LoneWolf.Tests
             Assert.False(File.Exists(Path.Combine(ProfileFolder("Hero"), "savedgame.json")));
         }
 
-        [Fact]
-        public void QuickCharacterStartsEvenWithoutTheEquipmentText()
+        /// <summary>
+        /// A new hero in book 1, on the character creation page as the app shows it.
+        /// </summary>
+        private static Character ShowCharacterCreation()
         {
-            File.Delete(Path.Combine(PrivateFolder, "Books", "1", "equipmnt.htm"));
             var hero = new Character("Novice") { CurrentBook = 1 };
             DataManager.InsertCharacter(hero);
             App.CurrentCharacter = hero;
             StartApp();
             Application.Current.MainPage = new NavigationPage(new CharacterCreationPage());
             Host.RunUntilIdle();
+            return hero;
+        }
+
+        [Fact]
+        public void QuickCharacterStartsEvenWithoutTheEquipmentText()
+        {
+            File.Delete(Path.Combine(PrivateFolder, "Books", "1", "equipmnt.htm"));
+            var hero = ShowCharacterCreation();
 
             Host.Tap("QUICK CHARACTER");
             Assert.Contains("The Story So Far...", Host.Render());
@@ -193,12 +202,7 @@ namespace LoneWolf.Tests
         [Fact]
         public void CustomCharacterIsCreatedFromTheBooksPagesUpToSectionOne()
         {
-            var hero = new Character("Novice") { CurrentBook = 1 };
-            DataManager.InsertCharacter(hero);
-            App.CurrentCharacter = hero;
-            StartApp();
-            Application.Current.MainPage = new NavigationPage(new CharacterCreationPage());
-            Host.RunUntilIdle();
+            var hero = ShowCharacterCreation();
 
             Host.Tap("CUSTOM CHARACTER");
             Assert.Contains("The Story So Far", Host.Render());
