@@ -226,10 +226,10 @@ namespace LoneWolf.Droid.BL
                             // FightButton. A different wording there makes int.Parse throw or read
                             // the wrong word.
                             var split = Regex.Split(text, ":");
-                            var splitDot = Regex.Split(split[1], @"\s+");
+                            var words = Regex.Split(split[1], @"\s+");
                             sectionText.Text = sectionText.Text + "\n" + text + "\n";
 
-                            fightButton = new FightButton(split[0], int.Parse(splitDot[3]), int.Parse(splitDot[5]), sectionNumber, 0);
+                            fightButton = new FightButton(split[0], int.Parse(words[3]), int.Parse(words[5]), sectionNumber, 0);
                             // Immunities are read from the paragraph that follows the combat line,
                             // so a combat paragraph must not be the last kept node.
                             this.ParseFight(HttpUtility.HtmlDecode(sectionNodes.ElementAt(i + 1).InnerText).Trim(), fightButton);
