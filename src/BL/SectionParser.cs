@@ -358,12 +358,12 @@ namespace LoneWolf.Droid.BL
         /// </summary>
         private void ParseBonuses(string text, RandomNumberButton button)
         {
-            foreach (var dotSplit in text.Split('.').Where(ds => !string.IsNullOrEmpty(ds)))
+            foreach (var sentence in text.Split('.').Where(s => !string.IsNullOrEmpty(s)))
             {
-                if (Regex.IsMatch(dotSplit, "ENDURANCE score", RegexOptions.IgnoreCase)
-                    || Regex.IsMatch(dotSplit, "ENDURANCE points score", RegexOptions.IgnoreCase))
+                if (Regex.IsMatch(sentence, "ENDURANCE score", RegexOptions.IgnoreCase)
+                    || Regex.IsMatch(sentence, "ENDURANCE points score", RegexOptions.IgnoreCase))
                 {
-                    var enduranceMatches = Regex.Matches(dotSplit, "[0-9]{1,2}");
+                    var enduranceMatches = Regex.Matches(sentence, "[0-9]{1,2}");
                     // An endurance sentence must hold exactly two one- or two-digit numbers, the
                     // threshold first and the change second; otherwise the remaining sentences are
                     // not parsed at all.
@@ -373,9 +373,9 @@ namespace LoneWolf.Droid.BL
                     }
                     button.IsRandomEndurance = true;
                     int.TryParse(enduranceMatches[0].Value, out int score);
-                    var higher = Regex.IsMatch(dotSplit, "higher", RegexOptions.IgnoreCase);
+                    var higher = Regex.IsMatch(sentence, "higher", RegexOptions.IgnoreCase);
                     int.TryParse(enduranceMatches[1].Value, out int change);
-                    var deduct = Regex.IsMatch(dotSplit, "deduct", RegexOptions.IgnoreCase);
+                    var deduct = Regex.IsMatch(sentence, "deduct", RegexOptions.IgnoreCase);
                     // "deduct" turns the change negative: "score 10 or higher, deduct 2" sets
                     // EndHighValue 10 and EndHighChange -2.
                     change *= deduct ? -1 : 1;
@@ -390,30 +390,30 @@ namespace LoneWolf.Droid.BL
                         button.EndLowChange = change;
                     }
                 }
-                else if (Regex.IsMatch(dotSplit, "For every level of Kai rank", RegexOptions.IgnoreCase))
+                else if (Regex.IsMatch(sentence, "For every level of Kai rank", RegexOptions.IgnoreCase))
                 {
                     var mastery = Enum.GetValues(typeof(KaiMasteryLevels)).Cast<KaiMasteryLevels>()
-                    .FirstOrDefault(l => Regex.IsMatch(dotSplit, EnumUtils.StringValueOf(l), RegexOptions.IgnoreCase));
+                    .FirstOrDefault(l => Regex.IsMatch(sentence, EnumUtils.StringValueOf(l), RegexOptions.IgnoreCase));
                     // The modifier is the number of levels the character is above the named rank,
                     // never below 0. If no rank name matches, FirstOrDefault gives the first enum
                     // value.
                     var change = (int)this.SectionPage.Character.KaiMasteryLevel - (int)mastery;
                     button.AdditionalModifiers = change < 0 ? 0 : change;
                 }
-                else if (Regex.IsMatch(dotSplit, "If you have attained the rank", RegexOptions.IgnoreCase))
+                else if (Regex.IsMatch(sentence, "If you have attained the rank", RegexOptions.IgnoreCase))
                 {
                     var mastery = Enum.GetValues(typeof(KaiMasteryLevels)).Cast<KaiMasteryLevels>()
-                    .FirstOrDefault(l => Regex.IsMatch(dotSplit, EnumUtils.StringValueOf(l), RegexOptions.IgnoreCase));
-                    int.TryParse(Regex.Match(dotSplit, "[0-9]{1,2}").Value, out int bonus);
+                    .FirstOrDefault(l => Regex.IsMatch(sentence, EnumUtils.StringValueOf(l), RegexOptions.IgnoreCase));
+                    int.TryParse(Regex.Match(sentence, "[0-9]{1,2}").Value, out int bonus);
                     button.AdditionalModifiers = this.SectionPage.Character.KaiMasteryLevel >= mastery ? bonus : 0;
                 }
                 else
                 {
                     var disciplines = Enum.GetValues(typeof(Disciplines)).Cast<Disciplines>();
-                    button.Disciplines.AddRange(disciplines.Where(d => Regex.IsMatch(dotSplit, EnumUtils.StringValueOf(d), RegexOptions.IgnoreCase)));
+                    button.Disciplines.AddRange(disciplines.Where(d => Regex.IsMatch(sentence, EnumUtils.StringValueOf(d), RegexOptions.IgnoreCase)));
                     if (button.Disciplines.Count > 0)
                     {
-                        int.TryParse(Regex.Match(dotSplit, "[0-9]{1,2}").Value, out int bonus);
+                        int.TryParse(Regex.Match(sentence, "[0-9]{1,2}").Value, out int bonus);
                         // The and/or test runs on the whole paragraph, not the sentence, and is
                         // skipped when it mentions a bow.
                         if (Regex.IsMatch(text, @"\band\b") && !Regex.IsMatch(text, "bow", RegexOptions.IgnoreCase))
