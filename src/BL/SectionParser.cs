@@ -102,10 +102,10 @@ namespace LoneWolf.Droid.BL
 
                     // Only the first sup element is removed before the text is read, so a second
                     // one in the same paragraph stays in the text.
-                    var attributedSupNodes = node.Descendants("sup").ToList();
-                    if (attributedSupNodes.Count != 0)
+                    var supNodes = node.Descendants("sup").ToList();
+                    if (supNodes.Count != 0)
                     {
-                        attributedSupNodes.ElementAt(0).Remove();
+                        supNodes.ElementAt(0).Remove();
                     }
 
                     var text = HttpUtility.HtmlDecode(node.InnerText).Trim();
@@ -584,10 +584,10 @@ namespace LoneWolf.Droid.BL
                     i++;
                     continue;
                 }
-                var attributedSupNodes = node.Descendants("sup").ToList();
-                if (attributedSupNodes.Count != 0)
+                var supNodes = node.Descendants("sup").ToList();
+                if (supNodes.Count != 0)
                 {
-                    attributedSupNodes.ElementAt(0).Remove();
+                    supNodes.ElementAt(0).Remove();
                 }
 
                 var text = HttpUtility.HtmlDecode(node.InnerText).Trim();
