@@ -571,12 +571,12 @@ namespace LoneWolf.Droid.BL
         /// least as many entries as the list, or ElementAt throws. The return value is the label's
         /// index in sectionArea.
         /// </summary>
-        public int CreateSpecialSection(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea, List<bool> nsbsEnabled)
+        public int CreateSpecialSection(IEnumerable<HtmlNode> sectionNodes, StackLayout sectionArea, List<bool> nsbsEnabled)
         {
             var sectionText = this.GetSectionTextLabel();
 
             int i = 0;
-            foreach (var node in enumerable)
+            foreach (var node in sectionNodes)
             {
                 if (node.Name == "ul")
                 {
