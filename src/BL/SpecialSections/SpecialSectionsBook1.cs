@@ -64,12 +64,10 @@ namespace LoneWolf.Droid.BL.SpecialSections
         /// </summary>
         private Dictionary<FightType, HashSet<int>> GetKaiWeaponBonuses()
         {
-            var dict = new Dictionary<FightType, HashSet<int>>{
+            return new Dictionary<FightType, HashSet<int>>{
                 { FightType.Assimilance, new HashSet<int>(){  5,   21,  31,  44,  162, 192, 210, 230, 257, 261, 303, 331} },
                 { FightType.Telegnosis,  new HashSet<int>(){  43,  60,  94,  120, 204, 248, 266, 279, 300} }
             };
-
-            return dict;
         }
 
         #region Special Sections
