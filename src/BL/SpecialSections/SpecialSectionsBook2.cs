@@ -537,13 +537,13 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
             // Two healing potions created with 0 as the first argument, sold without a currency
             // restriction.
-            MarketButton noblesMarketButton = new MarketButton(new List<Item>
+            MarketButton marketButton = new MarketButton(new List<Item>
             {
                 Item.CreateHealingPotion(0, "Potion of Laumspur", 4),
                 Item.CreateHealingPotion(0, "Potion of Laumspur", 4)
             });
-            noblesMarketButton.Clicked += this.SectionPage.Market_Clicked;
-            sectionArea.Children.Insert(++htmlNr, noblesMarketButton);
+            marketButton.Clicked += this.SectionPage.Market_Clicked;
+            sectionArea.Children.Insert(++htmlNr, marketButton);
 
             this.SectionPage.IsMealSection = true;
             ButtonWithPadding buttonWithPadding = new ButtonWithPadding { Text = "EAT A MEAL" };
@@ -555,7 +555,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
         {
             int htmlNr = this.SectionParser.CreateSpecialSection(article, sectionArea, new List<bool> { true });
 
-            MarketButton noblesMarketButton = new MarketButton(new List<Item>
+            MarketButton marketButton = new MarketButton(new List<Item>
             {
                 new Item("Potion of Liera", StorageType.Backpack)
                 {
@@ -566,8 +566,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
                     Description = "Makes a person susceptible to mental suggestion."
                 },
             });
-            noblesMarketButton.Clicked += this.SectionPage.Market_Clicked;
-            sectionArea.Children.Insert(++htmlNr, noblesMarketButton);
+            marketButton.Clicked += this.SectionPage.Market_Clicked;
+            sectionArea.Children.Insert(++htmlNr, marketButton);
         }
 
         public void ParseSection106(IEnumerable<HtmlNode> article, StackLayout sectionArea)
@@ -681,7 +681,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
         {
             int htmlNr = this.SectionParser.CreateSpecialSection(article, sectionArea, new List<bool> { true });
 
-            MarketButton noblesMarketButton = new MarketButton(new List<Item>
+            MarketButton marketButton = new MarketButton(new List<Item>
             {
                 new Item("Spear", StorageType.Weapon, ItemStatus.Equip) { WeaponType = WeaponType.Spear },
                 new Item("Short Sword", StorageType.Weapon, ItemStatus.Equip) { WeaponType = WeaponType.ShortSword },
@@ -690,8 +690,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
                 new Item("Bow", StorageType.Weapon) { WeaponType = WeaponType.Bow },
                 new Item("Broadsword", StorageType.Weapon, ItemStatus.Equip) { WeaponType = WeaponType.Broadsword }
             });
-            noblesMarketButton.Clicked += this.SectionPage.Market_Clicked;
-            sectionArea.Children.Insert(++htmlNr, noblesMarketButton);
+            marketButton.Clicked += this.SectionPage.Market_Clicked;
+            sectionArea.Children.Insert(++htmlNr, marketButton);
         }
 
         public void ParseSection153(IEnumerable<HtmlNode> article, StackLayout sectionArea)
@@ -802,7 +802,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
         {
             int htmlNr = this.SectionParser.CreateSpecialSection(article, sectionArea, new List<bool> { true });
 
-            MarketButton noblesMarketButton = new MarketButton(new List<Item>
+            MarketButton marketButton = new MarketButton(new List<Item>
             {
                 new Item("Pouch of Seota Dust", StorageType.Special, ItemStatus.Use, 0,10)
                 {
@@ -817,8 +817,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
                     Description = "Enables user to exert control over poisonous snakes."
                 }
             });
-            noblesMarketButton.Clicked += this.SectionPage.Market_Clicked;
-            sectionArea.Children.Insert(++htmlNr, noblesMarketButton);
+            marketButton.Clicked += this.SectionPage.Market_Clicked;
+            sectionArea.Children.Insert(++htmlNr, marketButton);
         }
 
         public void ParseSection170(IEnumerable<HtmlNode> article, StackLayout sectionArea)
@@ -1159,7 +1159,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
         {
             int htmlNr = this.SectionParser.CreateSpecialSection(article, sectionArea, new List<bool> { true });
 
-            MarketButton noblesMarketButton = new MarketButton(new List<Item>
+            MarketButton marketButton = new MarketButton(new List<Item>
             {
                 new Item("Bow", StorageType.Weapon) { WeaponType = WeaponType.Bow },
                 new Item("6 Arrows", StorageType.Special),
@@ -1172,8 +1172,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
                 new Item("Lantern", StorageType.Backpack),
                 new Item("Crystal Prism", StorageType.Special),
             });
-            noblesMarketButton.Clicked += this.SectionPage.Market_Clicked;
-            sectionArea.Children.Insert(++htmlNr, noblesMarketButton);
+            marketButton.Clicked += this.SectionPage.Market_Clicked;
+            sectionArea.Children.Insert(++htmlNr, marketButton);
         }
 
         public void ParseSection311(IEnumerable<HtmlNode> article, StackLayout sectionArea)
