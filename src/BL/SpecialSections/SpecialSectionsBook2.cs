@@ -927,9 +927,9 @@ namespace LoneWolf.Droid.BL.SpecialSections
             int htmlNr = this.SectionParser.CreateSpecialSection(article, sectionArea, new List<bool> { false });
 
             this.SectionPage.IsGoldSection = true;
-            ButtonWithPadding erasePadding = new ButtonWithPadding { Text = "ERASE ALL MONEY" };
-            erasePadding.Clicked += this.SectionPage.EraseAllMoney_Clicked;
-            sectionArea.Children.Insert(++htmlNr, erasePadding);
+            ButtonWithPadding eraseAllMoneyButton = new ButtonWithPadding { Text = "ERASE ALL MONEY" };
+            eraseAllMoneyButton.Clicked += this.SectionPage.EraseAllMoney_Clicked;
+            sectionArea.Children.Insert(++htmlNr, eraseAllMoneyButton);
 
 
             // The Moonstone can never be chosen for removal. If it is the only special item, the
