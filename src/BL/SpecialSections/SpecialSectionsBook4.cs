@@ -308,15 +308,15 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
             // Kai Clothes are left out of the choice. They are recorded as not droppable in
             // section 156.
-            List<Item> orderedItems = SectionPage.Character.BackpackObs.ToList().Where(item => item.Name != "Kai Clothes").ToList();
-            if (orderedItems.Count != 0)
+            List<Item> backpackItems = SectionPage.Character.BackpackObs.ToList().Where(item => item.Name != "Kai Clothes").ToList();
+            if (backpackItems.Count != 0)
             {
                 // Exactly one of the two choices is enabled. The first needs the Tekaro Chalice,
                 // and the second is the fallback without it.
                 SectionPage.IsItemRemovalSection = true;
                 // The number to remove is capped at the backpack count. For example, with one
                 // eligible item the player removes 1; with five the player removes 2.
-                ItemRemovalButton itemRemovalButton = new ItemRemovalButton(orderedItems, new Dictionary<StorageType, int>() { { StorageType.Backpack, orderedItems.Count >= 2 ? 2 : orderedItems.Count } });
+                ItemRemovalButton itemRemovalButton = new ItemRemovalButton(backpackItems, new Dictionary<StorageType, int>() { { StorageType.Backpack, backpackItems.Count >= 2 ? 2 : backpackItems.Count } });
                 itemRemovalButton.Text = "CHOOSE 2 BACKPACK ITEMS";
                 itemRemovalButton.Clicked += SectionPage.ItemRemovalButton_Clicked;
                 sectionArea.Children.Insert(++i, itemRemovalButton);
@@ -821,13 +821,13 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
             // Every backpack item is offered here. With an empty backpack the removal button is
             // skipped and only the endurance loss remains.
-            List<Item> orderedItems = SectionPage.Character.BackpackObs.ToList();
-            if (orderedItems.Count != 0)
+            List<Item> backpackItems = SectionPage.Character.BackpackObs.ToList();
+            if (backpackItems.Count != 0)
             {
                 SectionPage.IsItemRemovalSection = true;
                 // Exactly one backpack item must go. The removal button only appears when there is
                 // at least one.
-                ItemRemovalButton itemRemovalButton = new ItemRemovalButton(orderedItems, new Dictionary<StorageType, int>() { { StorageType.Backpack, 1 } });
+                ItemRemovalButton itemRemovalButton = new ItemRemovalButton(backpackItems, new Dictionary<StorageType, int>() { { StorageType.Backpack, 1 } });
                 itemRemovalButton.Text = "CHOOSE 1 BACKPACK ITEMS";
                 itemRemovalButton.Clicked += SectionPage.ItemRemovalButton_Clicked;
                 sectionArea.Children.Insert(++i, itemRemovalButton);
