@@ -1097,12 +1097,12 @@ namespace LoneWolf.Droid.BL.SpecialSections
             sectionArea.Children.Insert(++bottomPosition, changeGoldButton);
 
 
-            var weaponsObs = new MarketButton(new List<Item>() {
+            var marketButton = new MarketButton(new List<Item>() {
                     new Item("Dagger", StorageType.Weapon, ItemStatus.Equip) { WeaponType = WeaponType.Dagger },
                     Item.CreateHealingPotion(0, "Potion of Laumspur", 4)
             });
-            weaponsObs.Clicked += SectionPage.Market_Clicked;
-            sectionArea.Children.Insert(++bottomPosition, weaponsObs);
+            marketButton.Clicked += SectionPage.Market_Clicked;
+            sectionArea.Children.Insert(++bottomPosition, marketButton);
         }
 
         public void ParseSection247(IEnumerable<HtmlNode> nodesFromPage, StackLayout sectionArea)
