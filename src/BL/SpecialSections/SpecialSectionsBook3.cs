@@ -1247,14 +1247,14 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
         public void ParseSection314(IEnumerable<HtmlNode> nodesFromPage, StackLayout sectionArea)
         {
-            var kaiSight = SectionPage.Character.HasActiveDiscipline(Disciplines.KaiScreen);
+            var kaiScreen = SectionPage.Character.HasActiveDiscipline(Disciplines.KaiScreen);
 
             var bottomPosition = SectionParser.CreateSpecialSection(nodesFromPage, sectionArea, new List<bool> { false });
 
             SectionPage.IsLoseEnduranceSection = true;
             // Having KaiScreen lowers both losses. For example, the pair is 2 and 5 instead of 4
             // and 7.
-            var oddEvenEnduranceLossButton = new OddEvenEnduranceLossButton(kaiSight ? 2 : 4, kaiSight ? 5 : 7)
+            var oddEvenEnduranceLossButton = new OddEvenEnduranceLossButton(kaiScreen ? 2 : 4, kaiScreen ? 5 : 7)
             {
                 Text = "PICK A NUMBER"
             };
