@@ -966,17 +966,17 @@ namespace LoneWolf.Droid.BL.SpecialSections
             // Coins are halved when the section is parsed, not on a click.
             SectionPage.Character.EraseHalfCoins();
 
-            // Despite its name, this list is taken from all of Items, apart from confiscated ones,
+            // This list is taken from all of Items, apart from confiscated ones,
             // so it also holds weapons and backpack items. The removal dialog filters them by the
             // counts per storage type.
-            var specialItemsToRemove = SectionPage.Character.Items.ToList().Where(i => i.IsConfiscated != true).ToList();
+            var itemsToRemove = SectionPage.Character.Items.ToList().Where(i => i.IsConfiscated != true).ToList();
             var backpackItemsToRemove = SectionPage.Character.BackpackObs.ToList().Where(i => i.IsConfiscated != true).ToList();
 
-            if (specialItemsToRemove.Count > 0)
+            if (itemsToRemove.Count > 0)
             {
                 SectionPage.IsItemRemovalSection = true;
 
-                var itemRemovalButton = new ItemRemovalButton(specialItemsToRemove, new Dictionary<StorageType, int>
+                var itemRemovalButton = new ItemRemovalButton(itemsToRemove, new Dictionary<StorageType, int>
                 {
                     { StorageType.Special, 1 },
                     { StorageType.Weapon, 1 },
