@@ -307,9 +307,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
             // Whether a Kai weapon is present decides the layout. With one, both choices start
             // disabled, and a confiscate button holding that weapon is added.
             Item weaponItem = SectionPage.Character.KaiWeapon;
-            // Completing book 4 decides which of the two choices opens. The flag name refers to
-            // section 209, but the check only looks at CompletedBooksList.
-            bool hasReachedSection209 = SectionPage.Character.CompletedBooksList.Contains(4);
+            // Completing book 4 decides which of the two choices opens.
+            bool hasCompletedBook4 = SectionPage.Character.CompletedBooksList.Contains(4);
 
             if (weaponItem != null)
             {
@@ -318,8 +317,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
                 // SecondEnabledState sets the state each choice takes once the confiscation step
                 // is done. Exactly one of the two is opened, because the two values are
                 // complementary.
-                SectionPage.NextSectionButtons.ElementAt(0).SecondEnabledState = hasReachedSection209;
-                SectionPage.NextSectionButtons.ElementAt(1).SecondEnabledState = !hasReachedSection209;
+                SectionPage.NextSectionButtons.ElementAt(0).SecondEnabledState = hasCompletedBook4;
+                SectionPage.NextSectionButtons.ElementAt(1).SecondEnabledState = !hasCompletedBook4;
 
                 SectionPage.IsConfiscateItemsSection = true;
                 ConfiscateItemsButton confiscateItemsButton = new ConfiscateItemsButton(weaponItem)
@@ -333,7 +332,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
             {
                 // With no Kai weapon there is nothing to confiscate, so the complementary states
                 // apply straight away.
-                SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { hasReachedSection209, !hasReachedSection209 });
+                SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { hasCompletedBook4, !hasCompletedBook4 });
             }
         }
 
@@ -441,8 +440,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
         public void ParseSection67(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
         {
             // Completing book 4 opens the first choice; otherwise only the second opens.
-            bool hasReachedSection209 = SectionPage.Character.CompletedBooksList.Contains(4);
-            SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { hasReachedSection209, !hasReachedSection209 });
+            bool hasCompletedBook4 = SectionPage.Character.CompletedBooksList.Contains(4);
+            SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { hasCompletedBook4, !hasCompletedBook4 });
         }
 
         /// <summary>
@@ -1270,12 +1269,12 @@ namespace LoneWolf.Droid.BL.SpecialSections
         /// </summary>
         public void ParseSection294(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
         {
-            bool hasReachedSection209 = SectionPage.Character.CompletedBooksList.Contains(4);
+            bool hasCompletedBook4 = SectionPage.Character.CompletedBooksList.Contains(4);
             // Completion of book 4 picks the choice that opens after the endurance loss.
             int buttonIndex = SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { false, false });
 
-            SectionPage.NextSectionButtons.ElementAt(0).SecondEnabledState = hasReachedSection209;
-            SectionPage.NextSectionButtons.ElementAt(1).SecondEnabledState = !hasReachedSection209;
+            SectionPage.NextSectionButtons.ElementAt(0).SecondEnabledState = hasCompletedBook4;
+            SectionPage.NextSectionButtons.ElementAt(1).SecondEnabledState = !hasCompletedBook4;
 
             SectionPage.IsLoseEnduranceSection = true;
             LoseEnduranceButton loseEnduranceButton = new LoseEnduranceButton(1)
