@@ -293,10 +293,10 @@ namespace LoneWolf.Droid.BL.SpecialSections
         /// </summary>
         public void ParseSection42(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
         {
-            // The second choice depends on a bow item; this local is named "arrows" but it checks
-            // IsBow, not the arrow count.
-            bool arrows = SectionPage.Character.Items.Any(i => i.IsBow());
-            SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { true, arrows, true });
+            // The second choice depends on a bow item; this local checks IsBow, not the arrow
+            // count.
+            bool hasBow = SectionPage.Character.Items.Any(i => i.IsBow());
+            SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { true, hasBow, true });
         }
 
         /// <summary>
