@@ -1473,12 +1473,12 @@ namespace LoneWolf.Droid.BL.SpecialSections
             // Both choices are open straight away. Getting the items back is optional.
             int buttonIndex = SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { true, true });
 
-            ButtonWithPadding confiscateItemsButton = new ButtonWithPadding
+            ButtonWithPadding retrieveItemsButton = new ButtonWithPadding
             {
                 Text = "RETRIEVE CONFISCATED ITEMS"
             };
-            confiscateItemsButton.Clicked += SectionPage.RetrieveConfiscatedItems_Clicked;
-            sectionArea.Children.Insert(++buttonIndex, confiscateItemsButton);
+            retrieveItemsButton.Clicked += SectionPage.RetrieveConfiscatedItems_Clicked;
+            sectionArea.Children.Insert(++buttonIndex, retrieveItemsButton);
         }
 
         /// <summary>
