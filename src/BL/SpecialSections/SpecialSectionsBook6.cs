@@ -926,11 +926,11 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
             bool hasBomb = SectionPage.Character.HasItem("Phosphor Bomb");
 
-            bool hasArrowSkill = (int)SectionPage.Character.KaiMasteryLevel >= 4;
+            bool hasHighKaiMastery = (int)SectionPage.Character.KaiMasteryLevel >= 4;
 
             // The bomb choice needs only the item. The second choice needs Assimilance and mastery
             // level 4 or higher. The last choice is always open.
-            SectionParser.CreateSpecialSection(nodes, sectionArea, new List<bool>() { hasBomb, assim && hasArrowSkill, true });
+            SectionParser.CreateSpecialSection(nodes, sectionArea, new List<bool>() { hasBomb, assim && hasHighKaiMastery, true });
         }
 
         public void ParseSection251(IEnumerable<HtmlNode> nodes, StackLayout sectionArea)
