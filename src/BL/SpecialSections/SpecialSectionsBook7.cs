@@ -237,14 +237,14 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
         public void ParseSection37(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
         {
-            int count = SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { false, false });
+            int index = SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { false, false });
             SectionPage.IsFightSection = true;
             // RoundsForNextSection is set to 5 on this fight. Both onward links start disabled and
             // are left to the fight handling.
             var fightButton = new FightButton("Bhanarian Roughriders", 38, 41, SectionPage.CurrentSection) { RoundsForNextSection = 5 };
             fightButton.Clicked += SectionPage.RoundsFight_Clicked;
             SectionPage.FightButton = fightButton;
-            sectionArea.Children.Insert(++count, fightButton);
+            sectionArea.Children.Insert(++index, fightButton);
         }
 
         public void ParseSection45(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
