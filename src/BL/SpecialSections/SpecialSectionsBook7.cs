@@ -454,9 +454,9 @@ namespace LoneWolf.Droid.BL.SpecialSections
         {
             int index = SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { false });
             // Size 0 is set on the ring. Its name is checked in section 207.
-            ItemButton recordRecord = new ItemButton(new Item("Tiger Ring", StorageType.Special) { Size = 0 }) { Text = "RECORD THE TIGER RING" };
-            recordRecord.Clicked += SectionPage.AddItem_Clicked;
-            sectionArea.Children.Insert(++index, recordRecord);
+            ItemButton addTigerRing = new ItemButton(new Item("Tiger Ring", StorageType.Special) { Size = 0 }) { Text = "RECORD THE TIGER RING" };
+            addTigerRing.Clicked += SectionPage.AddItem_Clicked;
+            sectionArea.Children.Insert(++index, addTigerRing);
         }
 
         public void ParseSection122(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
