@@ -55,25 +55,25 @@ namespace LoneWolf.Droid.BL.SpecialSections
         /// </summary>
         private Dictionary<FightType, HashSet<int>> GetKaiWeaponBonuses()
         {
-            var b = new Dictionary<FightType, HashSet<int>>();
+            var bonuses = new Dictionary<FightType, HashSet<int>>();
 
             // Section 76 is listed under both Deliverance and OtherRealities, so a fight there can
             // match both entries.
-            b.Add(FightType.Deliverance, new HashSet<int> { 76 });
-            b.Add(FightType.OtherRealities, new HashSet<int> { 76 });
+            bonuses.Add(FightType.Deliverance, new HashSet<int> { 76 });
+            bonuses.Add(FightType.OtherRealities, new HashSet<int> { 76 });
             // S 5: a bonus against orcs in various books
-            b.Add(FightType.Orcs, new HashSet<int>
+            bonuses.Add(FightType.Orcs, new HashSet<int>
             {
                 200
             });
             // S 4: a bonus againt servants of Helgedad in various books
-            b.Add(FightType.ServantsOfHelgedad, new HashSet<int>
+            bonuses.Add(FightType.ServantsOfHelgedad, new HashSet<int>
             {
                 17,
                 262,
             });
             // S 3: a bonus against undead in various books
-            b.Add(FightType.Undead, new HashSet<int>
+            bonuses.Add(FightType.Undead, new HashSet<int>
             {
                 18,
                 72,
@@ -92,7 +92,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
                 106
             });
 
-            return b;
+            return bonuses;
         }
 
         public void ParseSection8(IEnumerable<HtmlNode> sectionSpecialHtml, StackLayout sectionArea)
