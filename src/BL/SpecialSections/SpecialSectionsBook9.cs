@@ -523,20 +523,20 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
             // The riddle occupies parsed nodes 4 to 6, so the section must have at least seven
             // nodes. Those nodes are held back so the text appears only once the timer starts.
-            var ir = sectionNodes.GetRange(4, 3);
-            foreach (var m in ir)
+            var riddleNodes = sectionNodes.GetRange(4, 3);
+            foreach (var m in riddleNodes)
             {
-                List<HtmlNode> ir2 = m.Descendants("sup").ToList();
-                if (ir2.Count != 0)
+                List<HtmlNode> supNodes = m.Descendants("sup").ToList();
+                if (supNodes.Count != 0)
                 {
                     // Only the first superscript in each riddle paragraph is dropped, so it does
                     // not appear in the riddle text.
-                    ir2.ElementAt(0).Remove();
+                    supNodes.ElementAt(0).Remove();
                 }
             }
             // Paragraphs are joined with a blank line and entity-decoded, because InnerText keeps
             // HTML entities such as &amp;.
-            string riddleText = string.Join(Environment.NewLine + Environment.NewLine, ir.Select(m => WebUtility.HtmlDecode(m.InnerText)));
+            string riddleText = string.Join(Environment.NewLine + Environment.NewLine, riddleNodes.Select(m => WebUtility.HtmlDecode(m.InnerText)));
             sectionNodes.RemoveRange(4, 3);
             // Three nodes become one placeholder, so every later node moves up by two before the
             // layout is built.
@@ -1328,16 +1328,16 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
             // Here the riddle is nodes 8 and 9, so the section must have at least ten nodes. After
             // the swap, the placeholder is node 8 and later nodes move up by one.
-            var ir = sectionNodes.GetRange(8, 2);
-            foreach (var m in ir)
+            var riddleNodes = sectionNodes.GetRange(8, 2);
+            foreach (var m in riddleNodes)
             {
-                List<HtmlNode> ir2 = m.Descendants("sup").ToList();
-                if (ir2.Count != 0)
+                List<HtmlNode> supNodes = m.Descendants("sup").ToList();
+                if (supNodes.Count != 0)
                 {
-                    ir2.ElementAt(0).Remove();
+                    supNodes.ElementAt(0).Remove();
                 }
             }
-            string riddleText = string.Join(Environment.NewLine + Environment.NewLine, ir.Select(m => WebUtility.HtmlDecode(m.InnerText)));
+            string riddleText = string.Join(Environment.NewLine + Environment.NewLine, riddleNodes.Select(m => WebUtility.HtmlDecode(m.InnerText)));
             sectionNodes.RemoveRange(8, 2);
             sectionNodes.Insert(8, HtmlNode.CreateNode("(THE TEXT OF THE RIDDLE WILL APPEAR AFTER STARTING THE TIMER)"));
 
