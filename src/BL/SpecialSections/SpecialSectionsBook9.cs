@@ -259,10 +259,10 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
         public void ParseSection24(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
         {
-            bool isScreenDiscipline = _character.HasActiveDiscipline(Disciplines.GrandNexus);
-            int heightElements = SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { isScreenDiscipline });
+            bool hasGrandNexus = _character.HasActiveDiscipline(Disciplines.GrandNexus);
+            int heightElements = SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { hasGrandNexus });
 
-            if (!isScreenDiscipline)
+            if (!hasGrandNexus)
             {
                 SectionPage.IsLoseEnduranceSection = true;
                 var loseEnduranceBtn2 = new LoseEnduranceButton(2);
