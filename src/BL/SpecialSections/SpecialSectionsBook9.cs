@@ -170,12 +170,12 @@ namespace LoneWolf.Droid.BL.SpecialSections
             recordTrackerGemBtn.Clicked += SectionPage.AddItem_Clicked;
             sectionArea.Children.Insert(++heightElements, recordTrackerGemBtn);
 
-            bool isAlchemySuccessful = _character.HasActiveDiscipline(Disciplines.Elementalism) &&
+            bool isElementalismSuccessful = _character.HasActiveDiscipline(Disciplines.Elementalism) &&
                                        _character.KaiMasteryLevel >= KaiMasteryLevel.Fourth;
             // Exactly one of the two routes gets the second enabled state. It needs Elementalism
             // together with mastery level Fourth or above.
-            SectionPage.NextSectionButtons[0].SecondEnabledState = isAlchemySuccessful;
-            SectionPage.NextSectionButtons[1].SecondEnabledState = !isAlchemySuccessful;
+            SectionPage.NextSectionButtons[0].SecondEnabledState = isElementalismSuccessful;
+            SectionPage.NextSectionButtons[1].SecondEnabledState = !isElementalismSuccessful;
         }
 
         public void ParseSection12(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
