@@ -1003,14 +1003,14 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
             // Items taken here carry the factory methods' default price, and both currencies are
             // allowed.
-            var restoreEnduranceBtn = new MarketButton(new List<Item>()
+            var takeItemsBtn = new MarketButton(new List<Item>()
             {
                 Item.CreateHealingPotion(name:"Potion of Laumspur"),
                 Item.CreatePotionTazheng(),
                 Item.CreateSabitoRoot()
             }) { UsableCurrencies = new List<CurrencyTypes>() { CurrencyTypes.GoldCrowns, CurrencyTypes.Rens }, Text = "TAKE ITEMS" };
-            restoreEnduranceBtn.Clicked += SectionPage.Market_Clicked;
-            sectionArea.Children.Insert(++heightElements, restoreEnduranceBtn);
+            takeItemsBtn.Clicked += SectionPage.Market_Clicked;
+            sectionArea.Children.Insert(++heightElements, takeItemsBtn);
         }
 
         public void ParseSection179(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
@@ -1095,7 +1095,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
             // Duplicate entries are deliberate separate copies, so each potion can be taken
             // individually.
-            var restoreEnduranceBtn = new MarketButton(new List<Item>()
+            var takeItemsBtn = new MarketButton(new List<Item>()
             {
                 Item.CreatePotionOfLaumwort(),
                 Item.CreatePotionOfLaumwort(),
@@ -1106,8 +1106,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
                 Item.CreateCombatSkillPotion(),
                 Item.CreatePotionOfMalavan()
             }) { Text = "TAKE ITEMS" };
-            restoreEnduranceBtn.Clicked += SectionPage.Market_Clicked;
-            sectionArea.Children.Insert(++heightElements, restoreEnduranceBtn);
+            takeItemsBtn.Clicked += SectionPage.Market_Clicked;
+            sectionArea.Children.Insert(++heightElements, takeItemsBtn);
         }
 
         public void ParseSection200(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
@@ -1115,15 +1115,15 @@ namespace LoneWolf.Droid.BL.SpecialSections
             int heightElements = SectionParser.CreateSpecialSection(enumerable, sectionArea,
                 new List<bool> { true });
 
-            var restoreEnduranceBtn = new MarketButton(new List<Item>()
+            var buyItemsBtn = new MarketButton(new List<Item>()
             {
                 Item.CreateHealingPotion(price: 5, name: "Potion of Laumspur"),
                 Item.CreatePotionTazheng(price: 6),
                 Item.CreateSabitoRoot(price: 8),
                 Item.CreatePotionOfKarmo(price: 12)
             }) { UsableCurrencies = new List<CurrencyTypes>() { CurrencyTypes.GoldCrowns, CurrencyTypes.Rens }, Text = "BUY ITEMS" };
-            restoreEnduranceBtn.Clicked += SectionPage.Market_Clicked;
-            sectionArea.Children.Insert(++heightElements, restoreEnduranceBtn);
+            buyItemsBtn.Clicked += SectionPage.Market_Clicked;
+            sectionArea.Children.Insert(++heightElements, buyItemsBtn);
         }
 
         public void ParseSection209(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
@@ -1530,7 +1530,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
                 new List<bool> { true });
 
             // Weapons and the quiver are free to take, since no prices are set.
-            var restoreEnduranceBtn = new MarketButton(new List<Item>()
+            var takeItemsBtn = new MarketButton(new List<Item>()
             {
                 new Item("Imperial Guard Bow", StorageType.Weapon, null, 1, 0)
                 {
@@ -1556,8 +1556,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
                     WeaponType = WeaponType.Warhammer},
             }, new List<int>{ 50, 0})
             { Text = "TAKE ITEMS" };
-            restoreEnduranceBtn.Clicked += SectionPage.Market_Clicked;
-            sectionArea.Children.Insert(++heightElements, restoreEnduranceBtn);
+            takeItemsBtn.Clicked += SectionPage.Market_Clicked;
+            sectionArea.Children.Insert(++heightElements, takeItemsBtn);
         }
 
         public void ParseSection345(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
