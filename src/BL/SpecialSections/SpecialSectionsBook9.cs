@@ -1063,9 +1063,9 @@ namespace LoneWolf.Droid.BL.SpecialSections
             int heightElements = SectionParser.CreateSpecialSection(enumerable, sectionArea, new List<bool> { false, false });
 
             SectionPage.IsItemRemovalSection = true;
-            var removeEyeBtn = new RemoveItemButton("Anseng's Kirusami", StorageType.Weapon) { Text = "ERASE THE ANSENG'S KIRUSAMI" };
-            removeEyeBtn.Clicked += SectionPage.RemoveItemClicked;
-            sectionArea.Children.Insert(++heightElements, removeEyeBtn);
+            var removeKirusamiBtn = new RemoveItemButton("Anseng's Kirusami", StorageType.Weapon) { Text = "ERASE THE ANSENG'S KIRUSAMI" };
+            removeKirusamiBtn.Clicked += SectionPage.RemoveItemClicked;
+            sectionArea.Children.Insert(++heightElements, removeKirusamiBtn);
         }
 
         public void ParseSection191(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
