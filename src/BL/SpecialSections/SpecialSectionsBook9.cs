@@ -353,9 +353,9 @@ namespace LoneWolf.Droid.BL.SpecialSections
             SectionPage.IsLoseEnduranceSection = true;
 
             // The loss is a 0 to 10 roll. Kai-screen lowers it by 2.
-            var loseEnduranceBtn10_r3 = new RandomEnduranceLossButton { IsZeroTen = true, DisciplineModifiers = new Dictionary<Disciplines, int>() { { Disciplines.KaiScreen, -2 } } };
-            loseEnduranceBtn10_r3.Clicked += SectionPage.RandomEnduranceLoss_Clicked;
-            sectionArea.Children.Insert(++heightElements, loseEnduranceBtn10_r3);
+            var loseEnduranceBtn = new RandomEnduranceLossButton { IsZeroTen = true, DisciplineModifiers = new Dictionary<Disciplines, int>() { { Disciplines.KaiScreen, -2 } } };
+            loseEnduranceBtn.Clicked += SectionPage.RandomEnduranceLoss_Clicked;
+            sectionArea.Children.Insert(++heightElements, loseEnduranceBtn);
         }
 
         public void ParseSection38(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
@@ -404,9 +404,9 @@ namespace LoneWolf.Droid.BL.SpecialSections
             SectionPage.IsLoseEnduranceSection = true;
             // Kai-screen caps the drain from the Eye at 1 instead of 4. The same condition is
             // evaluated twice, so the label always matches the amount.
-            var loseEnduranceBtn4_r3 = new LoseEnduranceButton(SectionPage.Character.HasActiveDiscipline(Disciplines.KaiScreen) ? 1 : 4) { Text = $"LOSE {(SectionPage.Character.HasActiveDiscipline(Disciplines.KaiScreen) ? 1 : 4)} ENDURANCE", IsEyeOfAgarashDrain = true};
-            loseEnduranceBtn4_r3.Clicked += SectionPage.LoseEnduranceClicked;
-            sectionArea.Children.Insert(++heightElements, loseEnduranceBtn4_r3);
+            var loseEnduranceBtn = new LoseEnduranceButton(SectionPage.Character.HasActiveDiscipline(Disciplines.KaiScreen) ? 1 : 4) { Text = $"LOSE {(SectionPage.Character.HasActiveDiscipline(Disciplines.KaiScreen) ? 1 : 4)} ENDURANCE", IsEyeOfAgarashDrain = true};
+            loseEnduranceBtn.Clicked += SectionPage.LoseEnduranceClicked;
+            sectionArea.Children.Insert(++heightElements, loseEnduranceBtn);
 
         }
 
@@ -666,11 +666,11 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
             SectionPage.IsLoseEnduranceSection = true;
             // A 0 to 10 roll plus 2 extra points.
-            var loseEnduranceBtn10_r5 = new RandomEnduranceLossButton { IsZeroTen = true,
+            var loseEnduranceBtn = new RandomEnduranceLossButton { IsZeroTen = true,
                 AdditionalPointsLoss = 2
             };
-            loseEnduranceBtn10_r5.Clicked += SectionPage.RandomEnduranceLoss_Clicked;
-            sectionArea.Children.Insert(++heightElements, loseEnduranceBtn10_r5);
+            loseEnduranceBtn.Clicked += SectionPage.RandomEnduranceLoss_Clicked;
+            sectionArea.Children.Insert(++heightElements, loseEnduranceBtn);
         }
 
         public void ParseSection94(IEnumerable<HtmlNode> enumerable, StackLayout sectionArea)
@@ -1446,14 +1446,14 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
                 SectionPage.IsLoseEnduranceSection = true;
 
-                var loseEnduranceBtn10_r6 = new RandomEnduranceLossButton
+                var loseEnduranceBtn = new RandomEnduranceLossButton
                 {
                     IsZeroTen = true,
                     AdditionalPointsLoss = SectionPage.Character.BackpackObs.Count >= 6 ? 2: 0
 
                 };
-                loseEnduranceBtn10_r6.Clicked += SectionPage.RandomEnduranceLoss_Clicked;
-                sectionArea.Children.Insert(++heightElements, loseEnduranceBtn10_r6);
+                loseEnduranceBtn.Clicked += SectionPage.RandomEnduranceLoss_Clicked;
+                sectionArea.Children.Insert(++heightElements, loseEnduranceBtn);
             }
         }
 
