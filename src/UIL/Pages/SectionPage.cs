@@ -337,9 +337,9 @@ namespace LoneWolf.Droid.UIL.Pages
         public void MenuButton_Clicked(object sender, EventArgs e)
         {
             // Needs a child with ClassId "SectionText", which the parser adds, or `First` throws.
-            var sectionId = _sectionArea.Children.First(l => l.ClassId == "SectionText");
+            var sectionText = _sectionArea.Children.First(l => l.ClassId == "SectionText");
 
-            ActionSheetHelper.ShowMenu(Character, sender as Button, (Label)sectionId);
+            ActionSheetHelper.ShowMenu(Character, sender as Button, (Label)sectionText);
         }
 
         public async void ItemRemovalButton_Clicked(object sender, EventArgs e)
