@@ -491,9 +491,9 @@ namespace LoneWolf.Droid.UIL.Pages
             Character.AddItemRange(btn.Items);
             Character.ChangeCoinsAmmount(-1 * btn.BulkPrice, CurrencyTypes.GoldCrowns);
 
-            foreach (var btn2 in Book8Section192Buttons)
+            foreach (var buyButton in Book8Section192Buttons)
             {
-                btn2.IsEnabled = false;
+                buyButton.IsEnabled = false;
             }
         }
 
