@@ -791,13 +791,13 @@ namespace LoneWolf.Droid.UIL.Pages
                 
                 // The number of coins of this currency that still fit is the free pouch space
                 // divided by the currency's exchange rate.
-                var notFitting = Character.BeltPouchSpaceRemaining / CurrencyHelper.GetCurrencyExchangeRate(chosenCurrency);
+                var coinsThatFit = Character.BeltPouchSpaceRemaining / CurrencyHelper.GetCurrencyExchangeRate(chosenCurrency);
 
                 // Asks before overfilling. If the player declines, the button is re-enabled and no
                 // coins change.
                 if (button.ValueChange > 0 && Character.BeltPouchSpaceRemaining < button.ValueChange * CurrencyHelper.GetCurrencyExchangeRate(chosenCurrency))
                 {
-                    if (!await DisplayAlert("Not Enough Space", $"You can only fit {notFitting} more {EnumUtils.StringValueOf(chosenCurrency)} out of the {button.ValueChange} available. "+ 
+                    if (!await DisplayAlert("Not Enough Space", $"You can only fit {coinsThatFit} more {EnumUtils.StringValueOf(chosenCurrency)} out of the {button.ValueChange} available. "+ 
                         "The rest will be thrown away. Do you want to continue?",
                         "Yes",
                         "No"))
