@@ -1316,10 +1316,10 @@ namespace LoneWolf.Droid.UIL.Pages
             var i = await RandomNumberHelper.GetRandomNumber();
 
             // Odd rolls pay 4 Nobles and even rolls pay 6, so a roll of 0 counts as even.
-            var win = i % 2 == 0 ? false : true;
+            var odd = i % 2 == 0 ? false : true;
 
-            button.Text = i.ToString() + " - " + (win ? "ODD (you win 4 Nobles)" : "EVEN (you win 6 Nobles)");
-            Character.ChangeCoinsAmmount((win ? 4 : 6), CurrencyTypes.Nobles);
+            button.Text = i.ToString() + " - " + (odd ? "ODD (you win 4 Nobles)" : "EVEN (you win 6 Nobles)");
+            Character.ChangeCoinsAmmount((odd ? 4 : 6), CurrencyTypes.Nobles);
 
             foreach (var next in NextSectionButtons)
             {
