@@ -690,8 +690,7 @@ namespace LoneWolf.Droid.UIL.Pages
                 Character.RemoveItem(btn.ItemToUse);
             }
 
-            var section = btn.NextSection;
-            ReloadPage(section, false);
+            ReloadPage(btn.NextSection, false);
         }
 
         public async void LoseEnduranceClicked(object sender, EventArgs e)
@@ -1355,9 +1354,8 @@ namespace LoneWolf.Droid.UIL.Pages
             var i = await RandomNumberHelper.GetRandomNumber();
             var odd = i % 2 == 0 ? false : true;
             var enduranceLoss = odd ? button.OddEnduranceLoss : button.EvenEnduranceLoss;
-            var text = $"{i} - {(odd ? "ODD" : "EVEN")} (you lose {enduranceLoss} ENDURANCE)";
 
-            button.Text = text;
+            button.Text = $"{i} - {(odd ? "ODD" : "EVEN")} (you lose {enduranceLoss} ENDURANCE)";
             LoseEndurance(enduranceLoss);
 
             IsLoseEnduranceSection = false;
