@@ -1682,9 +1682,9 @@ namespace LoneWolf.Droid.UIL.Pages
 
             // ToList copies the matches first, because RemoveStatsModifier changes the collection
             // being enumerated.
-            foreach (var item in _character.StatsModifiers.Where(m => m.Name == "Current fight modifier" || EquipmentHelper.ContainsKaiWeaponBonus(m.Name)).ToList())
+            foreach (var modifier in _character.StatsModifiers.Where(m => m.Name == "Current fight modifier" || EquipmentHelper.ContainsKaiWeaponBonus(m.Name)).ToList())
             {
-                _character.RemoveStatsModifier(item.Name);
+                _character.RemoveStatsModifier(modifier.Name);
             }
 
             if (_isPowerStrikeUsed)
