@@ -1153,7 +1153,7 @@ namespace LoneWolf.Droid.UIL.Pages
         }
 
         private bool _mSwitchHelper = true;
-        private bool _kSwitchHelper = true;
+        private bool _mindblastMayTurnOffKaiSurge = true;
 
         /// <summary>
         /// Switches Kai-surge on and off. Kai-surge and Mindblast can't be active at the same time - turning Kai-surge on turns Mindblast off.
@@ -1163,15 +1163,15 @@ namespace LoneWolf.Droid.UIL.Pages
             // if Mindblast is active - turn it off
             if (_mindblastSwitch.IsEnabled && _mindblastSwitch.IsToggled && _mSwitchHelper)
             {
-                // _kSwitchHelper stops MindblastSwitch_Toggled, fired by the line below, from
+                // _mindblastMayTurnOffKaiSurge stops MindblastSwitch_Toggled, fired by the line below, from
                 // switching Kai-surge back off while it is being turned on.
-                _kSwitchHelper = false;
+                _mindblastMayTurnOffKaiSurge = false;
                 _mindblastSwitch.IsToggled = false;
             }
 
             if (e.Value)
             {
-                _kSwitchHelper = true;
+                _mindblastMayTurnOffKaiSurge = true;
 
                 // For example, the base value is 8; with multiplier 0.375 and a Malavan bonus of
                 // 2, 8 × 0.375 + 2 = 5 CS, truncated toward zero.
@@ -1192,7 +1192,7 @@ namespace LoneWolf.Droid.UIL.Pages
         void MindblastSwitch_Toggled(object sender, ToggledEventArgs e)
         {
             // if Kai-surge is active - turn it off
-            if (_kaiSurgeSwitch.IsToggled && _kSwitchHelper)
+            if (_kaiSurgeSwitch.IsToggled && _mindblastMayTurnOffKaiSurge)
             {
                 // _mSwitchHelper blocks the reverse cascade from KaiSurgeSwitch_Toggled.
                 _mSwitchHelper = false;
