@@ -1152,7 +1152,7 @@ namespace LoneWolf.Droid.UIL.Pages
             ReBindValues();
         }
 
-        private bool _mSwitchHelper = true;
+        private bool _kaiSurgeMayTurnOffMindblast = true;
         private bool _mindblastMayTurnOffKaiSurge = true;
 
         /// <summary>
@@ -1161,7 +1161,7 @@ namespace LoneWolf.Droid.UIL.Pages
         void KaiSurgeSwitch_Toggled(object sender, ToggledEventArgs e)
         {
             // if Mindblast is active - turn it off
-            if (_mindblastSwitch.IsEnabled && _mindblastSwitch.IsToggled && _mSwitchHelper)
+            if (_mindblastSwitch.IsEnabled && _mindblastSwitch.IsToggled && _kaiSurgeMayTurnOffMindblast)
             {
                 // _mindblastMayTurnOffKaiSurge stops MindblastSwitch_Toggled, fired by the line below, from
                 // switching Kai-surge back off while it is being turned on.
@@ -1194,14 +1194,14 @@ namespace LoneWolf.Droid.UIL.Pages
             // if Kai-surge is active - turn it off
             if (_kaiSurgeSwitch.IsToggled && _mindblastMayTurnOffKaiSurge)
             {
-                // _mSwitchHelper blocks the reverse cascade from KaiSurgeSwitch_Toggled.
-                _mSwitchHelper = false;
+                // _kaiSurgeMayTurnOffMindblast blocks the reverse cascade from KaiSurgeSwitch_Toggled.
+                _kaiSurgeMayTurnOffMindblast = false;
                 _kaiSurgeSwitch.IsToggled = false;
             }
 
             if (e.Value)
             {
-                _mSwitchHelper = true;
+                _kaiSurgeMayTurnOffMindblast = true;
 
                 // Mindblast gives 4 × multiplier + bonus. For example, in section 86 of book 2
                 // that is 4 × 2 + 0 = 8 CS.
