@@ -117,7 +117,7 @@ namespace LoneWolf.Droid.UIL.Pages
             // Coins are shown as 50 minus the free belt-pouch space, so the value follows the
             // pouch capacity used.
             Title = $" CS:{Character.CombatSkillCurrent}     EP:{Character.EnduranceCurrent}/{Character.EnduranceBaseCurrent}" +
-                    $"     COINS:{50 - Character.BeltPouchSpaceRemaining}";
+                    $"     COINS:{Character.BeltPouchCapacity - Character.BeltPouchSpaceRemaining}";
         }
 
         public void ResetValues()
