@@ -298,7 +298,7 @@ namespace LoneWolf.Droid.UIL.Pages
             // Curing applies only when the character is alive, the section has no fight, fewer
             // than 10 points have been cured, and endurance is below its maximum.
             if (Character.EnduranceCurrent > 0 && !IsFightSection && 
-                Character.CuredPoints < 10 && Character.EnduranceBaseCurrent != Character.EnduranceCurrent)
+                Character.CuredPoints < Character.MaxCuredPoints && Character.EnduranceBaseCurrent != Character.EnduranceCurrent)
             {
                 if (App.UseManualCuring)
                 {
