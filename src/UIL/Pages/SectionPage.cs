@@ -2026,7 +2026,7 @@ namespace LoneWolf.Droid.UIL.Pages
                 // Any part of the wager the crowns can't cover is taken from Rens, at ten Rens per
                 // crown. For example, a wager of 5 with 3 crowns sets crowns to 0 and takes 20
                 // Rens.
-                var diff = (i - Character.GoldCrowns) / 0.1;
+                var diff = (i - Character.GoldCrowns) / CurrencyHelper.RensRate;
                 Character.GoldCrowns = 0;
                 Character.Rens -= (int)diff;
             }
@@ -2094,7 +2094,7 @@ namespace LoneWolf.Droid.UIL.Pages
                 // `num` starts at -1, so an empty field skips this check and `Remove` is never
                 // called on an empty string. Typing 0 or more than crowns plus a tenth of Rens
                 // drops the last character. For example, 3 crowns and 20 Rens allow up to 5.
-                if((num == 0 || num > Character.GoldCrowns + (Character.Rens * 0.1)))
+                if((num == 0 || num > Character.GoldCrowns + (Character.Rens * CurrencyHelper.RensRate)))
                 {
                     text = text.Remove(text.Length - 1);
                     entry.Text = text;
