@@ -23,14 +23,14 @@ namespace LoneWolf.Droid.UIL.Pages
             this.Title = " Lone Wolf - New Order";
             this.Padding = new Thickness(20, 20, 20, 20);
 
-            var label = new Label
+            var titleLabel = new Label
             {
                 Text = "LONE WOLF",
                 FontSize = 45.0,
                 HorizontalOptions = LayoutOptions.CenterAndExpand
             };
 
-            var label2 = new Label
+            var subtitleLabel = new Label
             {
                 Text = "NEW ORDER",
                 FontSize = 45.0,
@@ -48,7 +48,7 @@ namespace LoneWolf.Droid.UIL.Pages
                 WebSiteHelper.OpenWebSite("https://magnamund.com");
             };
 
-            var label3 = new Label
+            var selectProfileLabel = new Label
             {
                 Text = "Please select a profile:",
                 FontSize = 30.0,
@@ -64,10 +64,10 @@ namespace LoneWolf.Droid.UIL.Pages
                 Spacing = 15
             };
 
-            stackLayout.Children.Add(label);
-            stackLayout.Children.Add(label2);
+            stackLayout.Children.Add(titleLabel);
+            stackLayout.Children.Add(subtitleLabel);
             stackLayout.Children.Add(visitShopButton);
-            stackLayout.Children.Add(label3);
+            stackLayout.Children.Add(selectProfileLabel);
 
             
             #region Board
