@@ -144,19 +144,19 @@ namespace LoneWolf.Droid.UIL.Pages
                 FontSize = App.SectionFontSize,
                 FontFamily = App.FontFamily
             });
-            var existingCharButton = new ButtonWithPadding
+            var customCharButton = new ButtonWithPadding
             {
                 Text = "CUSTOM CHARACTER"
             };
                 // Clears the view before building the story, so the choice screen is replaced
                 // rather than appended to.
-                existingCharButton.Clicked += (sender, args) =>
+                customCharButton.Clicked += (sender, args) =>
                 {
                     ClearView();
                     Analytics.TrackEvent("Custom character selected");
                     CreateStoryLayout(_mainLayout);
                 };
-            _mainLayout.Children.Add(existingCharButton);
+            _mainLayout.Children.Add(customCharButton);
             _mainLayout.Children.Add(new Label
             {
                 Text = "Choose this option if you want to create a custom character. Be prepared that you might need to restart the book a few times to recreate your character with different abilities.",
