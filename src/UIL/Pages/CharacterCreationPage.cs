@@ -394,11 +394,11 @@ namespace LoneWolf.Droid.UIL.Pages
             // The equipment rules page is built once, before the button is added. Passing a layout
             // other than _mainLayout keeps CreateEquipmentUsageLayout from adding the items NEXT
             // button.
-            HtmlNode mainText2 = await GetMainText("equipmnt.htm");
+            HtmlNode equipmentTextNode = await GetMainText("equipmnt.htm");
             StackLayout equipmentRulesLayout = new StackLayout();
-            if (mainText2 != null)
+            if (equipmentTextNode != null)
             {
-                CreateEquipmentUsageLayout(mainText2, equipmentRulesLayout);
+                CreateEquipmentUsageLayout(equipmentTextNode, equipmentRulesLayout);
             }
                 equipmentRulesButton.Clicked += async (sender, args) =>
                 {
