@@ -1040,9 +1040,8 @@ namespace LoneWolf.Droid.UIL.Pages
             var kaiWeapons = EquipmentHelper.GetKaiWeapons();
             string pickedItem = await DisplayActionSheet("Choose Kai Weapon", "Cancel", null,
                 kaiWeapons.Select(it => $"{it.Name} {it.WeaponType} ({it.Description})").ToArray());
-            string action = pickedItem;
             // Cancel or dismissing the sheet (null) leaves the current choice unchanged.
-            if (action == "Cancel" || action == null)
+            if (pickedItem == "Cancel" || pickedItem == null)
             {
                 button.IsEnabled = true;
                 return;
@@ -1055,7 +1054,7 @@ namespace LoneWolf.Droid.UIL.Pages
             }
             // Matched on the first word of the chosen line, so Kai weapon names must be one word
             // and unique.
-            Item selected = kaiWeapons.First(it => it.Name == action.Split(' ')[0]);
+            Item selected = kaiWeapons.First(it => it.Name == pickedItem.Split(' ')[0]);
             _character.AddItem(selected);
             _character.EquipWeapon(selected);
             button.Text = selected.Name + " - Choose a different one?";
