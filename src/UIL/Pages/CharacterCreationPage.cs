@@ -843,8 +843,7 @@ namespace LoneWolf.Droid.UIL.Pages
                         if (x.Attributes["alt"].Value == "[illustration]" ||
                             x.Attributes["alt"].Value == "illustration")
                         {
-                            var image = IllustrationsHelper.GetIllustrationImage(x, _character);
-                            _mainLayout.Children.Add(image);
+                            _mainLayout.Children.Add(IllustrationsHelper.GetIllustrationImage(x, _character));
                         }
                     }
                 }
@@ -1182,8 +1181,7 @@ namespace LoneWolf.Droid.UIL.Pages
                         if (x.Attributes["alt"].Value == "[illustration]" ||
                             x.Attributes["alt"].Value == "illustration")
                         {
-                            var image = IllustrationsHelper.GetIllustrationImage(x, _character);
-                            _mainLayout.Children.Add(image);
+                            _mainLayout.Children.Add(IllustrationsHelper.GetIllustrationImage(x, _character));
                         }
                     }
                 }
@@ -1280,8 +1278,7 @@ namespace LoneWolf.Droid.UIL.Pages
             }
             // The chosen display string is mapped back to its WeaponType. This relies on
             // StringValuesOfWeaponTypes and EnumValueOf using the same text.
-            var selection = pickedWeaponType.EnumValueOf(typeof(WeaponType));
-            _character.MasteredWeapons.Add((WeaponType)selection);
+            _character.MasteredWeapons.Add((WeaponType)pickedWeaponType.EnumValueOf(typeof(WeaponType)));
         }
         #endregion
 
@@ -1413,9 +1410,8 @@ namespace LoneWolf.Droid.UIL.Pages
         private async Task<HtmlNode> GetMainText(string fileName)
         {
             var document = await ProfileManager.GetHtmlDocument(_character.CurrentBook, fileName);
-            var mainText = document?.DocumentNode.DescendantsAndSelf().First(x => x.Name == "div" &&
+            return document?.DocumentNode.DescendantsAndSelf().First(x => x.Name == "div" &&
                 x.Attributes["class"] != null && x.Attributes["class"].Value.Contains("maintext"));
-            return mainText;
         }
 
         /// <summary>
