@@ -203,7 +203,7 @@ namespace LoneWolf.Droid.UIL.Pages
 
                 // The list must hold at least two entries: the first is the number of arrows on
                 // offer and the second the price per arrow.
-                var arrowClass = new ArrowsButton(ArrowsCountPrice.ElementAt(0), ArrowsCountPrice.ElementAt(1));
+                var arrowsButton = new ArrowsButton(ArrowsCountPrice.ElementAt(0), ArrowsCountPrice.ElementAt(1));
 
                 itemLabel.Text = "Arrows";
 
@@ -212,36 +212,36 @@ namespace LoneWolf.Droid.UIL.Pages
 
                 buttonAddContainer.Children.Add(itemLabel);
                 
-                arrowClass.Clicked += AddArrow_Clicked;
+                arrowsButton.Clicked += AddArrow_Clicked;
 
-                arrowClass.HorizontalOptions = LayoutOptions.EndAndExpand;
+                arrowsButton.HorizontalOptions = LayoutOptions.EndAndExpand;
 
                 var price = ArrowsCountPrice.ElementAt(1);
 
                 if (price == 0)
                 {
-                    arrowClass.Text = $"Take ({arrowClass.ArrowsRemaining} remaining)";
+                    arrowsButton.Text = $"Take ({arrowsButton.ArrowsRemaining} remaining)";
                 }
                 else
                 {
-                    arrowClass.CanPayInCurrencies = CurrencyHelper.CanPayInCurrenciesString(_character, price, UsableCurrencies);
+                    arrowsButton.CanPayInCurrencies = CurrencyHelper.CanPayInCurrenciesString(_character, price, UsableCurrencies);
                    
-                    if (arrowClass.CanPayInCurrencies.Count == 0)
+                    if (arrowsButton.CanPayInCurrencies.Count == 0)
                     {
-                        arrowClass.IsEnabled = false;
-                        arrowClass.Text =
-                            $"{price / CurrencyHelper.GetCurrencyExchangeRate(UsableCurrencies[0])} {EnumUtils.StringValueOf(UsableCurrencies[0])} ({arrowClass.ArrowsRemaining} remaining)";
+                        arrowsButton.IsEnabled = false;
+                        arrowsButton.Text =
+                            $"{price / CurrencyHelper.GetCurrencyExchangeRate(UsableCurrencies[0])} {EnumUtils.StringValueOf(UsableCurrencies[0])} ({arrowsButton.ArrowsRemaining} remaining)";
                     }
                     else
                     {
-                        arrowClass.Text =
-                            $"{price / CurrencyHelper.GetCurrencyExchangeRate((CurrencyTypes) EnumUtils.EnumValueOf(arrowClass.CanPayInCurrencies[0], typeof(CurrencyTypes)))} {arrowClass.CanPayInCurrencies[0]} ({arrowClass.ArrowsRemaining} remaining)";
+                        arrowsButton.Text =
+                            $"{price / CurrencyHelper.GetCurrencyExchangeRate((CurrencyTypes) EnumUtils.EnumValueOf(arrowsButton.CanPayInCurrencies[0], typeof(CurrencyTypes)))} {arrowsButton.CanPayInCurrencies[0]} ({arrowsButton.ArrowsRemaining} remaining)";
                     }
                 }
 
-                ArrowsButton = arrowClass;
+                ArrowsButton = arrowsButton;
 
-                buttonAddContainer.Children.Add(arrowClass);
+                buttonAddContainer.Children.Add(arrowsButton);
 
                 itemContainer.Children.Add(buttonAddContainer);
 
