@@ -156,7 +156,7 @@ namespace LoneWolf.Droid.UIL.Pages
 
                 buttonAddContainer.Children.Add(itemLabel);
 
-                button.Clicked += Action_Clicked;
+                button.Clicked += ItemButton_Clicked;
 
                 button.HorizontalOptions = LayoutOptions.EndAndExpand;
 
@@ -382,7 +382,7 @@ namespace LoneWolf.Droid.UIL.Pages
             }
         }
 
-        private void Action_Clicked(object sender, EventArgs e)
+        private void ItemButton_Clicked(object sender, EventArgs e)
         {
             var itemButton = sender as ItemButton;
             
