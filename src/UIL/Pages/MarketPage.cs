@@ -384,9 +384,7 @@ namespace LoneWolf.Droid.UIL.Pages
 
         private void ItemButton_Clicked(object sender, EventArgs e)
         {
-            var itemButton = sender as ItemButton;
-            
-            AddItem(itemButton);
+            AddItem(sender as ItemButton);
         }
 
         private async void AddItem(ItemButton button)
