@@ -142,8 +142,7 @@ namespace LoneWolf.Droid.UIL.Pages
                                     DataManager.Instance.ReloadDatabase();
                                     // The whole page stack is replaced, so no page keeps the
                                     // character that was selected before the restore.
-                                    NavigationPage page = new NavigationPage(new ProfileSelectionPage());
-                                    Application.Current.MainPage = page;
+                                    Application.Current.MainPage = new NavigationPage(new ProfileSelectionPage());
                                 }
                                 else
                                 {
