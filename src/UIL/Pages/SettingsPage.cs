@@ -339,9 +339,9 @@ namespace LoneWolf.Droid.UIL.Pages
 
             // If the saved family matches no entry, Key is the default (null) and IndexOf returns
             // -1, which leaves the picker with no selection.
-            var value = App.AvailableFonts.FirstOrDefault(af => af.Value == App.FontFamily).Key;
+            var currentFontName = App.AvailableFonts.FirstOrDefault(af => af.Value == App.FontFamily).Key;
 
-            fontFamilyPicker.SelectedIndex = fontFamilyPicker.Items.IndexOf(value);
+            fontFamilyPicker.SelectedIndex = fontFamilyPicker.Items.IndexOf(currentFontName);
 
             fontFamilyPicker.SelectedIndexChanged += (sender, args) =>
             {
