@@ -20,12 +20,12 @@ namespace LoneWolf.Droid.UIL.Pages
                 BackgroundColor = Color.Transparent
             };
             _mainLayout = new StackLayout { VerticalOptions = LayoutOptions.FillAndExpand, Spacing = 15 };
-            CreateKaiLevelsLayout();
+            CreateKaiNamesLayout();
             scrollView.Content = _mainLayout;
             Content = scrollView;
         }
 
-        private void CreateKaiLevelsLayout()
+        private void CreateKaiNamesLayout()
         {
             _mainLayout.Children.Add(new Label
             {
