@@ -80,7 +80,7 @@ namespace LoneWolf.Droid.UIL.Pages
             weapons.ItemDragging += ListView_ItemDragging;
             // The disappearing handler also recomputes positions, which catches items removed from
             // or scrolled out of a list.
-            weapons.ItemDisappearing += Backpack_ItemDisappearing;
+            weapons.ItemDisappearing += ListView_ItemDisappearing;
             var backpack = new SfListView
             {
                 DragStartMode = DragStartMode.OnHold,
@@ -92,7 +92,7 @@ namespace LoneWolf.Droid.UIL.Pages
             backpack.HeaderTemplate = new DataTemplate(() => { return GetHeaderTemplate(StorageType.Backpack); });
             backpack.ItemTapped += Items_ItemTapped;
             backpack.ItemDragging += ListView_ItemDragging;
-            backpack.ItemDisappearing += Backpack_ItemDisappearing;
+            backpack.ItemDisappearing += ListView_ItemDisappearing;
             backpack.DataSource.LiveDataUpdateMode = Syncfusion.DataSource.LiveDataUpdateMode.AllowDataShaping;
             var specialItems = new SfListView
             {
@@ -105,7 +105,7 @@ namespace LoneWolf.Droid.UIL.Pages
             specialItems.HeaderTemplate = new DataTemplate(() => { return GetHeaderTemplate(StorageType.Special); });
             specialItems.ItemTapped += Items_ItemTapped;
             specialItems.ItemDragging += ListView_ItemDragging;
-            specialItems.ItemDisappearing += Backpack_ItemDisappearing;
+            specialItems.ItemDisappearing += ListView_ItemDisappearing;
             var tabview = new SfTabView
             {
                 VerticalOptions = LayoutOptions.StartAndExpand,
@@ -224,7 +224,7 @@ namespace LoneWolf.Droid.UIL.Pages
             }
         }
 
-        private void Backpack_ItemDisappearing(object sender, ItemDisappearingEventArgs e)
+        private void ListView_ItemDisappearing(object sender, ItemDisappearingEventArgs e)
         {
             TrySetItemsPositions(e.ItemData);
         }
