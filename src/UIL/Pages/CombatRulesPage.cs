@@ -32,13 +32,13 @@ namespace LoneWolf.Droid.UIL.Pages
             MainLayout.Spacing = 15;
 
             // The layout must be filled before it is set as the scroll view's content.
-            CreateResultsLayout();
+            CreateRulesLayout();
             MainScrollView.Content = MainLayout;
 
             base.Content = MainScrollView;
         }
 
-        private void CreateResultsLayout()
+        private void CreateRulesLayout()
         {
             MainLayout.Children.Add(new Label() { Text = "Combat Rules Summary", HorizontalOptions = LayoutOptions.CenterAndExpand, FontSize = 35, FontAttributes = FontAttributes.Bold });
             MainLayout.Children.Add(new Label()
