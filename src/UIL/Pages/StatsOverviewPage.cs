@@ -26,7 +26,7 @@ namespace LoneWolf.Droid.UIL.Pages
             // character would throw while the layout is built.
             _character = App.CurrentCharacter;
 
-            ScrollView contentLayout = new ScrollView { IsClippedToBounds = true, BackgroundColor = Color.Transparent };
+            ScrollView scrollView = new ScrollView { IsClippedToBounds = true, BackgroundColor = Color.Transparent };
 
             MainLayout = new StackLayout
             {
@@ -36,8 +36,8 @@ namespace LoneWolf.Droid.UIL.Pages
 
             CreateStatsOverviewLayout();
 
-            contentLayout.Content = MainLayout;
-            Content = contentLayout;
+            scrollView.Content = MainLayout;
+            Content = scrollView;
         }
 
         public void CreateStatsOverviewLayout()
