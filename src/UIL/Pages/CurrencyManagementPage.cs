@@ -122,8 +122,7 @@ namespace LoneWolf.Droid.UIL.Pages
             var currencySlider = sender as CurrencySlider;
             // Rounds to whole coins. Assigning Value re-enters this handler once, with an already
             // whole value.
-            var updatedValue = Math.Round(e.NewValue);
-            currencySlider.Value = updatedValue;
+            currencySlider.Value = Math.Round(e.NewValue);
 
             switch (currencySlider.Currency)
             {
