@@ -89,14 +89,14 @@ namespace LoneWolf.Droid.UIL.Pages
 
                 foreach (var gearInItemGroup in itemTypeGroup)
                 {
-                    var stackHorizontal = new StackLayout();
-                    var stackHorizontal2 = new StackLayout();
+                    var itemLayout = new StackLayout();
+                    var itemRowLayout = new StackLayout();
                     var labelItemName = new Label();
                     var itemButton = new ItemButton(gearInItemGroup);
                     labelItemName.Text = gearInItemGroup.Name;
-                    stackHorizontal2.Orientation = StackOrientation.Horizontal;
+                    itemRowLayout.Orientation = StackOrientation.Horizontal;
                     labelItemName.TextColor = Color.FromHex("#f35e20");
-                    stackHorizontal2.Children.Add(labelItemName);
+                    itemRowLayout.Children.Add(labelItemName);
 
                     // Only the first non-null dictionary decides the mode; if all three are null
                     // the buttons get no text and no handler.
@@ -118,9 +118,9 @@ namespace LoneWolf.Droid.UIL.Pages
                     }
                     itemButton.HorizontalOptions = LayoutOptions.EndAndExpand;
                     _itemButtons.Add(itemButton);
-                    stackHorizontal2.Children.Add(itemButton);
-                    stackHorizontal.Children.Add(stackHorizontal2);
-                    mainLayout.Children.Add(stackHorizontal);
+                    itemRowLayout.Children.Add(itemButton);
+                    itemLayout.Children.Add(itemRowLayout);
+                    mainLayout.Children.Add(itemLayout);
                 }
             }
         }
@@ -156,10 +156,10 @@ namespace LoneWolf.Droid.UIL.Pages
                 RemovedAmount[itemButton.Item.StorageType]++;
                 if (RemovedAmount[itemButton.Item.StorageType] == _minimalAmount[itemButton.Item.StorageType])
                 {
-                    var itemsToDisable = _itemButtons.Where(it => it.Item.StorageType == itemButton.Item.StorageType);
-                    foreach (var item in itemsToDisable)
+                    var buttonsToDisable = _itemButtons.Where(it => it.Item.StorageType == itemButton.Item.StorageType);
+                    foreach (var button in buttonsToDisable)
                     {
-                        item.IsEnabled = false;
+                        button.IsEnabled = false;
                     }
                 }
                 if (AllMinimalAmountsDone())
@@ -176,10 +176,10 @@ namespace LoneWolf.Droid.UIL.Pages
                 // of 2 backpack items, the second backpack removal closes the page.
                 if (_counter == 1)
                 {
-                    var itemsToDisable = _itemButtons.Where(it => it.Item.StorageType != itemButton.Item.StorageType);
-                    foreach (var item in itemsToDisable)
+                    var buttonsToDisable = _itemButtons.Where(it => it.Item.StorageType != itemButton.Item.StorageType);
+                    foreach (var button in buttonsToDisable)
                     {
-                        item.IsEnabled = false;
+                        button.IsEnabled = false;
                     }
                 }
                 // Equality, not >=, is enough because each button can be pressed only once and the
