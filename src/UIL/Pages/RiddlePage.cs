@@ -41,8 +41,8 @@ namespace LoneWolf.Droid.UIL.Pages
                 BackgroundColor = Color.Transparent
             };
 
-            Label l;
-            sl.Children.Add(l = new Label
+            Label captionLabel;
+            sl.Children.Add(captionLabel = new Label
             {
                 Text = "ANSWER RIDDLE:",
                 FontSize = 30,
@@ -53,17 +53,17 @@ namespace LoneWolf.Droid.UIL.Pages
             mapButton.Clicked += MapButton_Clicked;
             sl.Children.Add(mapButton);
 
-            ButtonWithPadding wpButton = new ButtonWithPadding { Text = "VIEW KAI WEAPONS" };
-            wpButton.Clicked += KaiWeapons_Clicked;
-            sl.Children.Add(wpButton);
+            ButtonWithPadding kaiWeaponsButton = new ButtonWithPadding { Text = "VIEW KAI WEAPONS" };
+            kaiWeaponsButton.Clicked += KaiWeapons_Clicked;
+            sl.Children.Add(kaiWeaponsButton);
 
-            ButtonWithPadding lvButton = new ButtonWithPadding { Text = "VIEW KAI LEVELS" };
-            lvButton.Clicked += KaiLevels_Clicked;
-            sl.Children.Add(lvButton);
+            ButtonWithPadding kaiLevelsButton = new ButtonWithPadding { Text = "VIEW KAI LEVELS" };
+            kaiLevelsButton.Clicked += KaiLevels_Clicked;
+            sl.Children.Add(kaiLevelsButton);
 
-            ButtonWithPadding nmButton = new ButtonWithPadding { Text = "VIEW KAI NAMES" };
-            nmButton.Clicked += KaiNames_Clicked;
-            sl.Children.Add(nmButton);
+            ButtonWithPadding kaiNamesButton = new ButtonWithPadding { Text = "VIEW KAI NAMES" };
+            kaiNamesButton.Clicked += KaiNames_Clicked;
+            sl.Children.Add(kaiNamesButton);
 
             // The hint button is only offered when a hint exists, so HintButtonOnClicked never
             // shows an empty hint.
@@ -202,42 +202,42 @@ namespace LoneWolf.Droid.UIL.Pages
 
         private void MapButton_Clicked(object sender, EventArgs e)
         {
-            var f = sender as Button;
+            var button = sender as Button;
             // The button is disabled only while the push is being started, since the push is not
             // awaited.
-            f.IsEnabled = false;
+            button.IsEnabled = false;
 
             var mapImage = new Image();
             // The map image is taken from the current book's files via ProfileManager.
             var mapPath = ProfileManager.GetFilePath(_sectionPage.Character.CurrentBook, "map.png");
             mapImage.Source = mapPath;
-            var pinchList = new PinchToZoomContainer
+            var imageContainer = new PinchToZoomContainer
             {
                 Content = mapImage,
             };
             Navigation.PushModalAsync(new ContentPage
             {
                 Title = "Map",
-                Content = pinchList
+                Content = imageContainer
             });
 
-            f.IsEnabled = true;
+            button.IsEnabled = true;
         }
 
         private void KaiLevels_Clicked(object sender, EventArgs e)
         {
-            var f = sender as Button;
-            f.IsEnabled = false;
+            var button = sender as Button;
+            button.IsEnabled = false;
             Navigation.PushModalAsync(new KaiLevelsPage());
-            f.IsEnabled = true;
+            button.IsEnabled = true;
         }
 
         private void KaiNames_Clicked(object sender, EventArgs e)
         {
-            var f = sender as Button;
-            f.IsEnabled = false;
+            var button = sender as Button;
+            button.IsEnabled = false;
             Navigation.PushModalAsync(new KaiNamesPage());
-            f.IsEnabled = true;
+            button.IsEnabled = true;
         }
 
         private void KaiWeapons_Clicked(object sender, EventArgs e)
