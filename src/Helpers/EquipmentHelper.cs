@@ -14,7 +14,7 @@ namespace LoneWolf.Droid.Helpers
         /// Starting pick for books 1–3. Seven weapons and backpack items, two separate Meal entries
         /// so that each counts as one meal, an empty quiver and a four-point Laumspur potion.
         /// </summary>
-        static List<Item> EquipmentChoices1
+        static List<Item> EquipmentChoicesBooks1To3
         {
             get
             {
@@ -56,7 +56,7 @@ namespace LoneWolf.Droid.Helpers
         /// Book 4 set: Lute instead of Flute and Broadsword instead of Quarterstaff, otherwise the
         /// same kinds of entry as the first set.
         /// </summary>
-        static List<Item> EquipmentChoices2
+        static List<Item> EquipmentChoicesBook4
         {
             get
             {
@@ -95,7 +95,7 @@ namespace LoneWolf.Droid.Helpers
         /// <summary>
         /// Book 5 set: the same items as book 4 but with a Flute instead of a Lute.
         /// </summary>
-        static List<Item> EquipmentChoices3
+        static List<Item> EquipmentChoicesBook5
         {
             get
             {
@@ -135,7 +135,7 @@ namespace LoneWolf.Droid.Helpers
         /// Books 6–9 set: Broadsword, Sword, Dagger, Axe and Bow with the usual backpack items. It
         /// has no musical instrument alternative beyond the Flute and no Quarterstaff.
         /// </summary>
-        static List<Item> EquipmentChoices4
+        static List<Item> EquipmentChoicesBooks6To9
         {
             get
             {
@@ -184,16 +184,16 @@ namespace LoneWolf.Droid.Helpers
                 case 3:
                     // Each property getter builds fresh Item objects, so the caller may edit or
                     // consume the returned list without touching later calls.
-                    return EquipmentChoices1;
+                    return EquipmentChoicesBooks1To3;
                 case 4:
-                    return EquipmentChoices2;
+                    return EquipmentChoicesBook4;
                 case 5:
-                    return EquipmentChoices3;
+                    return EquipmentChoicesBook5;
                 case 6:
                 case 7:
                 case 8:
                 case 9:
-                    return EquipmentChoices4;
+                    return EquipmentChoicesBooks6To9;
                 default:
                     return new List<Item>();
             }
