@@ -440,9 +440,9 @@ namespace LoneWolf.Droid.BL
         /// Adds all the items without asking for room: heroes being built and bundles that are
         /// taken whole.
         /// </summary>
-        public void AddItemRange(List<Item> loadedCharacters)
+        public void AddItemRange(List<Item> items)
         {
-            foreach (var item in loadedCharacters)
+            foreach (var item in items)
             {
                 PutItem(item);
             }

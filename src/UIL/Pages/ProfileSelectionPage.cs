@@ -216,9 +216,7 @@ namespace LoneWolf.Droid.UIL.Pages
                             Item.CreateArmourOfLife(),
                         };
                     testCharacter.Arrows += 5;
-                    // The argument name loadedCharacters is the parameter name AddItemRange
-                    // declares. What it receives here is a list of items.
-                    testCharacter.AddItemRange(loadedCharacters: loadedItems);
+                    testCharacter.AddItemRange(items: loadedItems);
 
                     testCharacter.EquipWeapon(sword);
                     testCharacter.CombatSkillBase = 40;
@@ -301,7 +299,7 @@ namespace LoneWolf.Droid.UIL.Pages
                             Item.CreateWardstone(),
                          };
                 testCharacter.Arrows += 7;
-                testCharacter.AddItemRange(loadedCharacters: loadedItems);
+                testCharacter.AddItemRange(items: loadedItems);
                 testCharacter.CombatSkillBase = 33;
                 testCharacter.EnduranceBase = 39;
                 testCharacter.EnduranceCurrent = 15;
@@ -359,7 +357,7 @@ namespace LoneWolf.Droid.UIL.Pages
                 // Arrows is set to exactly 1 here rather than raised by an amount, as the other
                 // test heroes do.
                 testCharacter.Arrows = 1;
-                testCharacter.AddItemRange(loadedCharacters: loadedItems);
+                testCharacter.AddItemRange(items: loadedItems);
                 testCharacter.CombatSkillBase = 32;
                 testCharacter.EnduranceBase = 33;
                 // This hero starts at full endurance, 33 of 33.
@@ -409,7 +407,7 @@ namespace LoneWolf.Droid.UIL.Pages
                          };
                 // Assigning Arrows to itself leaves the count as it was.
                 testCharacter.Arrows = testCharacter.Arrows;
-                testCharacter.AddItemRange(loadedCharacters: loadedItems);
+                testCharacter.AddItemRange(items: loadedItems);
                 testCharacter.EquipWeapon(sword);
                 testCharacter.CombatSkillBase = 41;
                 testCharacter.EnduranceBase = 50;
@@ -459,7 +457,7 @@ namespace LoneWolf.Droid.UIL.Pages
                             sword
                          };
                 testCharacter.Arrows += 6;
-                testCharacter.AddItemRange(loadedCharacters: loadedItems);
+                testCharacter.AddItemRange(items: loadedItems);
                 testCharacter.EquipWeapon(sword);
                 testCharacter.CombatSkillBase = 41;
                 testCharacter.EnduranceBase = 50;
@@ -508,7 +506,7 @@ namespace LoneWolf.Droid.UIL.Pages
                             
                          };
                 testCharacter.Arrows += 2;
-                testCharacter.AddItemRange(loadedCharacters: loadedItems);
+                testCharacter.AddItemRange(items: loadedItems);
                 testCharacter.CombatSkillBase = 41;
                 testCharacter.EnduranceBase = 50;
                 testCharacter.EnduranceCurrent = testCharacter.EnduranceBase - 15;
@@ -557,7 +555,7 @@ namespace LoneWolf.Droid.UIL.Pages
                             sword,
                             Item.CreateAnsengsKirusami()
                          };
-                testCharacter.AddItemRange(loadedCharacters: loadedItems);
+                testCharacter.AddItemRange(items: loadedItems);
                 testCharacter.EquipWeapon(sword);
                 testCharacter.CombatSkillBase = 41;
                 testCharacter.EnduranceBase = 50;
