@@ -14,11 +14,11 @@ namespace LoneWolf.Droid.UIL.Buttons
     public class ChangeGoldButton : ButtonWithPadding
     {
         public int ValueChange;
-        public List<CurrencyTypes> Currency;
+        public List<CurrencyTypes> Currencies;
 
-        public ChangeGoldButton(int valueChange, List<CurrencyTypes> currency = null) : base()
+        public ChangeGoldButton(int valueChange, List<CurrencyTypes> currencies = null) : base()
         {
-            Currency = (currency == null) ? new List<CurrencyTypes>() { CurrencyTypes.GoldCrowns } : currency;
+            Currencies = (currencies == null) ? new List<CurrencyTypes>() { CurrencyTypes.GoldCrowns } : currencies;
             ValueChange = valueChange;
         }
     }

@@ -772,9 +772,9 @@ namespace LoneWolf.Droid.UIL.Pages
             CurrencyTypes chosenCurrency;
             // With more than one currency, the player picks one from those the helper allows, and
             // cancelling leaves the button usable.
-            if (button.Currency.Count > 1)
+            if (button.Currencies.Count > 1)
             {
-                var currency = await CurrencyHelper.ChooseCurrencyAlert(CurrencyHelper.CanPayInCurrenciesString(Character, button.ValueChange, button.Currency));
+                var currency = await CurrencyHelper.ChooseCurrencyAlert(CurrencyHelper.CanPayInCurrenciesString(Character, button.ValueChange, button.Currencies));
                 if (string.IsNullOrEmpty(currency))
                 {
                     button.IsEnabled = true;
@@ -786,7 +786,7 @@ namespace LoneWolf.Droid.UIL.Pages
                 Character.ChangeCoinsAmmountConvert(button.ValueChange, chosenCurrency);
             } else
             {
-                chosenCurrency = button.Currency[0];
+                chosenCurrency = button.Currencies[0];
                 
                 // The number of coins of this currency that still fit is the free pouch space
                 // divided by the currency's exchange rate.
