@@ -548,7 +548,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
             // The wager entry and the timer appear only when the remaining belt-pouch space
             // differs from 50. The 0.09 tolerance absorbs floating-point error in that space
             // value.
-            if(Math.Abs(_character.BeltPouchSpaceRemaining - 50) > .09) { 
+            if(Math.Abs(_character.BeltPouchSpaceRemaining - Character.BeltPouchCapacity) > .09) { 
             sectionArea.Children.Insert(++heightElements,
                 SectionPage.CreateEntryLayout(EntryLayoutType.Wager));
             // Arguments to the riddle timer are 120 and 12. Section 291 passes 60 and 41.
@@ -1346,7 +1346,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
             // Exactly 50 remaining space adds 1 gold crown before the wager entry. Unlike section
             // 62, the wager and timer appear in every case.
-            if (Math.Abs(_character.BeltPouchSpaceRemaining - 50) <= .09)
+            if (Math.Abs(_character.BeltPouchSpaceRemaining - Character.BeltPouchCapacity) <= .09)
             {
                 _character.ChangeCoinsAmmount(1, CurrencyTypes.GoldCrowns);
             }
