@@ -444,7 +444,7 @@ namespace LoneWolf.Droid.UIL.Pages
 
             // Power Strike needs more than 3 ENDURANCE because it costs 3. It takes the evade
             // slot, so it is offered only in fights that cannot be evaded.
-            if (_character.HasActiveDiscipline(Disciplines.MagiMagic) && _character.KaiMasteryLevel >= KaiMasteryLevel.Mastery && _character.EnduranceCurrent > 3 && evasionLength == 0)
+            if (_character.HasActiveDiscipline(Disciplines.MagiMagic) && _character.KaiMasteryLevel >= KaiMasteryLevel.Second && _character.EnduranceCurrent > 3 && evasionLength == 0)
             {
                 kaiFightButtonsLayout.Children.Add(_powerStrikeButton, 2, 0);
 
@@ -1303,7 +1303,7 @@ namespace LoneWolf.Droid.UIL.Pages
             // Ignite takes one extra enemy ENDURANCE point per round. It is turned off in psychic
             // combat and in book 9 section 101 through _igniteAvailable.
             if (_character.HasActiveDiscipline(Disciplines.GrandWeaponmastery)
-                && _character.KaiMasteryLevel >= KaiMasteryLevel.Robe
+                && _character.KaiMasteryLevel >= KaiMasteryLevel.Fifth
                 && _character.EquippedWeapon != null
                 && _igniteAvailable
                 && _character.EquippedWeapon?.IsEdgedNonMagicalWeapon == true)
@@ -1546,7 +1546,7 @@ namespace LoneWolf.Droid.UIL.Pages
 
                 var disableText = "You can no longer use Kai-surge";
 
-                if (_character.KaiMasteryLevel >= KaiMasteryLevel.Robe)
+                if (_character.KaiMasteryLevel >= KaiMasteryLevel.Fifth)
                 {
                     disableText += " or Kai-blast";
                     _kaiBlastButton.IsEnabled = false;
@@ -1588,13 +1588,13 @@ namespace LoneWolf.Droid.UIL.Pages
                 // time.
                 _mindblastSwitch.IsEnabled = _mindblastSwitch.IsToggled = !_mindblastImmune;
 
-                if (_character.KaiMasteryLevel >= KaiMasteryLevel.Robe)
+                if (_character.KaiMasteryLevel >= KaiMasteryLevel.Fifth)
                 {
                     _kaiBlastButton.IsEnabled = enabledState;
                 }
                 else
                 {
-                    // Below Robe level the Kai-blast button is hidden entirely, so the enabled
+                    // Below the fifth rank the Kai-blast button is hidden entirely, so the enabled
                     // state set above does not matter.
                     _kaiBlastButton.IsVisible = false;
                 }
