@@ -67,8 +67,6 @@ namespace LoneWolf.Droid.BL.SpecialSections
             KaiWeaponBonuses.Add(FightType.Axe, new HashSet<int> { 9, 138, 185, 196, 211, 24, 84, 126, 217, 277, 304, 52, 160, 73, 80, 161 });
             KaiWeaponBonuses.Add(FightType.Bow, new HashSet<int> { 4, 29, 68, 206, 317, 31, 75, 92, 136, 154, 182, 264, 282, 101, 265, 312, 223, 245 });
             KaiWeaponBonuses.Add(FightType.Broadsword, new HashSet<int> { 75, 92, 136, 154, 182, 264, 282 });
-            // Losing a discipline is added after the endurance loss. Section 334 does the same
-            // with 8 endurance.
             KaiWeaponBonuses.Add(FightType.Dagger, new HashSet<int> { 4, 29, 68, 206, 317, 24, 84, 126, 217, 277, 304, 52, 160, 73, 161, 299 });
             KaiWeaponBonuses.Add(FightType.Quarterstaff, new HashSet<int> { 4, 29, 68, 206, 317, 245 });
 
@@ -265,8 +263,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
             loseEnduranceButton.Clicked += SectionPage.LoseEnduranceClicked;
             sectionArea.Children.Insert(++i, loseEnduranceButton);
 
-            // The choice pairing this item is built in sections 40 and 280, where Ghilev fills the
-            // fifth slot.
+            // Losing a discipline is added after the endurance loss. Section 334 does the same
+            // with 8 endurance.
             SectionPage.IsLoseDisciplineSection = true;
             ButtonWithPadding loseDisciplineButton = new ButtonWithPadding { Text = "CHOOSE DISCIPLINE" };
             loseDisciplineButton.Clicked += SectionPage.LoseDiscipline_Clicked;
@@ -694,6 +692,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
         {
             int i = SectionParser.CreateSpecialSection(sectionNodes, sectionArea, new List<bool> { true });
 
+            // The choice pairing this item is built in sections 40 and 280, where Ghilev fills the
+            // fifth slot.
             ItemButton itemButton = new ItemButton(new Item("Ghilev", StorageType.Backpack) { Description = "A fungus that can induce sleep in humans and animals when swallowed" });
             itemButton.Text = "RECORD GHILEV";
             itemButton.Clicked += SectionPage.AddItem_Clicked;
