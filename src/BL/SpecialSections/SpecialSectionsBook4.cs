@@ -109,8 +109,6 @@ namespace LoneWolf.Droid.BL.SpecialSections
             // same place. Sections 138, 185 and 211 reuse this fight.
             FightButton fightButton = new FightButton("Eldenoran Horse-scouts", 34, 34, false, false, 2, SectionPage.CurrentSection);
             fightButton.Clicked += SectionPage.Fight_Clicked;
-            // The two choices never open together. The first needs both GrandPathsmanship and at
-            // least KaiGrandMasterSuperior, and the second opens only when that pair is missing.
             sectionArea.Children.Insert(++i, fightButton);
         }
 
@@ -405,10 +403,10 @@ namespace LoneWolf.Droid.BL.SpecialSections
         public void ParseSection91(IEnumerable<HtmlNode> sectionNodes, StackLayout sectionArea)
         {
             bool hasGrandPathsmanship = SectionPage.Character.HasActiveDiscipline(Disciplines.GrandPathsmanship);
-            // The vials carry the same names as in section 256, so section 175 finds them either
-            // way. Only the descriptions differ.
             bool hasKaiMastery2 = SectionPage.Character.KaiMasteryLevel >= KaiMasteryLevels.KaiGrandMasterSuperior;
 
+            // The two choices never open together. The first needs both GrandPathsmanship and at
+            // least KaiGrandMasterSuperior, and the second opens only when that pair is missing.
             int i = SectionParser.CreateSpecialSection(sectionNodes, sectionArea, new List<bool> { hasGrandPathsmanship && hasKaiMastery2, !(hasGrandPathsmanship && hasKaiMastery2) });
 
             ItemButton itemButton = new ItemButton(new Item("Tekaro Chalice", StorageType.Backpack));
@@ -1053,6 +1051,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
         {
             int i = SectionParser.CreateSpecialSection(sectionNodes, sectionArea, new List<bool> { true });
 
+            // The vials carry the same names as in section 256, so section 175 finds them either
+            // way. Only the descriptions differ.
             MarketButton marketButton = new MarketButton(
                 new List<Item>
                 {
