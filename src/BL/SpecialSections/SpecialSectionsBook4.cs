@@ -201,10 +201,6 @@ namespace LoneWolf.Droid.BL.SpecialSections
             }
         }
 
-        /// <summary>
-        /// Works like section 40. Each vial choice opens only if that vial is carried, and the
-        /// final choice is always open.
-        /// </summary>
         public void ParseSection43(IEnumerable<HtmlNode> sectionNodes, StackLayout sectionArea)
         {
             int i = SectionParser.CreateSpecialSection(sectionNodes, sectionArea, new List<bool> { false });
@@ -218,7 +214,6 @@ namespace LoneWolf.Droid.BL.SpecialSections
             // in that order.
             SectionPage.IsMealSection = true;
             ButtonWithPadding eatMeal = new ButtonWithPadding() { Text = "EAT A MEAL" };
-            // Section 340 finds this item by name to open its first choice.
             eatMeal.Clicked += SectionPage.MealClicked;
             sectionArea.Children.Insert(++i, eatMeal);
         }
@@ -540,6 +535,10 @@ namespace LoneWolf.Droid.BL.SpecialSections
             ParseSection54(sectionNodes, sectionArea);
         }
 
+        /// <summary>
+        /// Works like section 40. Each vial choice opens only if that vial is carried, and the
+        /// final choice is always open.
+        /// </summary>
         public void ParseSection175(IEnumerable<HtmlNode> sectionNodes, StackLayout sectionArea)
         {
             var redVial = SectionPage.Character.Items.FirstOrDefault(item => item.Name == "Red Vial");
@@ -608,6 +607,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
         {
             int i = SectionParser.CreateSpecialSection(sectionNodes, sectionArea, new List<bool> { true });
 
+            // Section 340 finds this item by name to open its first choice.
             ItemButton itemButton = new ItemButton(new Item("Phosphor Bomb", StorageType.Backpack));
             itemButton.Text = "RECORD THE PHOSPHOR BOMB";
             itemButton.Clicked += SectionPage.AddItem_Clicked;
