@@ -291,8 +291,6 @@ namespace LoneWolf.Droid.BL.SpecialSections
             int i = SectionParser.CreateSpecialSection(sectionNodes, sectionArea, new List<bool> { false });
 
             SectionPage.IsLoseEnduranceSection = true;
-            // These vials are the items section 175 checks for by name. A change to a name here
-            // would close that choice.
             LoseEnduranceButton loseEnduranceButton = new LoseEnduranceButton(6) { Text = "LOSE 6 ENDURANCE" };
             loseEnduranceButton.Clicked += SectionPage.LoseEnduranceClicked;
             sectionArea.Children.Insert(++i, loseEnduranceButton);
@@ -302,8 +300,6 @@ namespace LoneWolf.Droid.BL.SpecialSections
             List<Item> backpackItems = SectionPage.Character.BackpackObs.ToList().Where(item => item.Name != "Kai Clothes").ToList();
             if (backpackItems.Count != 0)
             {
-                // Exactly one of the two choices is enabled. The first needs the Tekaro Chalice,
-                // and the second is the fallback without it.
                 SectionPage.IsItemRemovalSection = true;
                 // The number to remove is capped at the backpack count. For example, with one
                 // eligible item the player removes 1; with five the player removes 2.
@@ -759,6 +755,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
         {
             int i = SectionParser.CreateSpecialSection(sectionNodes, sectionArea, new List<bool> { true });
 
+            // These vials are the items section 175 checks for by name. A change to a name here
+            // would close that choice.
             MarketButton marketButton = new MarketButton(new List<Item>
             {
                 new Item("Red Vial", StorageType.Special) { Description = "Possess strong psychic properties" },
@@ -773,6 +771,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
         {
             var tekaroChalice = SectionPage.Character.Items.FirstOrDefault(item => item.Name == "Tekaro Chalice");
 
+            // Exactly one of the two choices is enabled. The first needs the Tekaro Chalice,
+            // and the second is the fallback without it.
             SectionParser.CreateSpecialSection(sectionNodes, sectionArea, new List<bool> { tekaroChalice != null, tekaroChalice == null });
             if (tekaroChalice != null)
             {
