@@ -372,8 +372,6 @@ namespace LoneWolf.Droid.BL.SpecialSections
                 new Item("Saw", StorageType.Backpack)
             });
             marketButton.Clicked += SectionPage.Market_Clicked;
-            // These three controls are added in order below the text: endurance loss, removal of
-            // the first backpack item, then the meal.
             sectionArea.Children.Insert(++i, marketButton);
         }
 
@@ -381,7 +379,6 @@ namespace LoneWolf.Droid.BL.SpecialSections
         {
             int i = SectionParser.CreateSpecialSection(sectionNodes, sectionArea, new List<bool> { false, false });
 
-            // Works like section 263, with the Phosphor Bomb in place of the chalice.
             SectionPage.IsFightSection = true;
             // This overload with the trailing 0 is used only for the single-round fight here.
             // SectionPage keeps the button so later steps can reach it.
@@ -968,6 +965,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
         {
             int i = SectionParser.CreateSpecialSection(sectionNodes, sectionArea, new List<bool> { false });
 
+            // These three controls are added in order below the text: endurance loss, removal of
+            // the first backpack item, then the meal.
             SectionPage.IsLoseEnduranceSection = true;
             LoseEnduranceButton loseEnduranceButton = new LoseEnduranceButton(3) { Text = "LOSE 3 ENDURANCE" };
             loseEnduranceButton.Clicked += SectionPage.LoseEnduranceClicked;
@@ -1001,6 +1000,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
         public void ParseSection340(IEnumerable<HtmlNode> sectionNodes, StackLayout sectionArea)
         {
+            // Works like section 263, with the Phosphor Bomb in place of the chalice.
             var phosphorBomb = SectionPage.Character.Items.FirstOrDefault(item => item.Name == "Phosphor Bomb");
             SectionParser.CreateSpecialSection(sectionNodes, sectionArea, new List<bool> { phosphorBomb != null, phosphorBomb == null });
             if (phosphorBomb != null)
