@@ -384,7 +384,6 @@ namespace LoneWolf.Droid.BL.SpecialSections
             // SectionPage keeps the button so later steps can reach it.
             FightButton fightButton = new FightButton("Sinistrari Captain (unarmoured)", 48, 30, SectionPage.CurrentSection, 0);
             fightButton.Clicked += SectionPage.SingleRoundFight_Clicked;
-            // Both choices stay shut. The way on comes from the random pick added below.
             sectionArea.Children.Insert(++i, fightButton); SectionPage.FightButton = fightButton;
         }
 
@@ -1011,6 +1010,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
         public void ParseSection343(IEnumerable<HtmlNode> sectionNodes, StackLayout sectionArea)
         {
+            // Both choices stay shut. The way on comes from the random pick added below.
             int i = SectionParser.CreateSpecialSection(sectionNodes, sectionArea, new List<bool> { false, false });
 
             MarketButton marketButton = new MarketButton(
