@@ -168,8 +168,6 @@ namespace LoneWolf.Droid.BL.SpecialSections
             // every higher level pass.
             bool hasArrowSkill = (int)SectionPage.Character.KaiMasteryLevel >= 4;
 
-            // Every choice is enabled. The market offers an arrow and a sword, and the meal button
-            // is added below it.
             SectionParser.CreateSpecialSection(nodes, sectionArea, new List<bool>() { magiMagic && hasBow && hasArrowSkill, kaiAlchemy, elementalism, true });
 
             // Marks the first choice as one that uses an arrow. This is set whether or not that
@@ -180,6 +178,8 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
         public void ParseSection37(IEnumerable<HtmlNode> nodes, StackLayout sectionArea)
         {
+            // Every choice is enabled. The market offers an arrow and a sword, and the meal button
+            // is added below it.
             int offSet = SectionParser.CreateSpecialSection(nodes, sectionArea, new List<bool>() { false });
 
             List<Item> items = new List<Item>()
