@@ -178,8 +178,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
 
         public void ParseSection37(IEnumerable<HtmlNode> nodes, StackLayout sectionArea)
         {
-            // Every choice is enabled. The market offers an arrow and a sword, and the meal button
-            // is added below it.
+            // The market offers an arrow and a sword, and the meal button is added below it.
             int offSet = SectionParser.CreateSpecialSection(nodes, sectionArea, new List<bool>() { false });
 
             List<Item> items = new List<Item>()
