@@ -606,9 +606,6 @@ namespace LoneWolf.Droid.UIL.Pages
                     switch (_sectionNumber)
                     {
                         case 53:
-                            // An EnemyDamageMultiplier of 0 with _enemyImmunityLength stands for
-                            // rounds in which the enemy takes no damage. Later rounds restore it
-                            // to 1.
                             _fight.EnemyDamageMultiplier = 0.5;
                             break;
                         case 80:
@@ -623,6 +620,9 @@ namespace LoneWolf.Droid.UIL.Pages
                         case 101:
                         case 265:
                         case 312:
+                            // An EnemyDamageMultiplier of 0 with _enemyImmunityLength stands for
+                            // rounds in which the enemy takes no damage. Later rounds restore it
+                            // to 1.
                             _fight.EnemyDamageMultiplier = 0;
                             _enemyImmunityLength = 2;
 
