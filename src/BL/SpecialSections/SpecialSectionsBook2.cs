@@ -22,8 +22,7 @@ namespace LoneWolf.Droid.BL.SpecialSections
         public SectionParser SectionParser { get; set; }
 
         /// <summary>
-        /// Set once in the constructor. Each FightType maps to a set of integers. Sections 67 and
-        /// 166 appear in every set, so changing one fight type's set leaves the others as they are.
+        /// Set once in the constructor. Each FightType maps to a set of integers.
         /// </summary>
         public Dictionary<FightType, HashSet<int>> KaiWeaponBonuses { get; set; }
 
